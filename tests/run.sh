@@ -5,7 +5,6 @@ cd "$(dirname "$0")/.."
 if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null; then
     apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-devel libgdiplus xvfb xauth >/dev/null
 fi
-dotnet build Ixdalin_MIP_CommonLib -nologo -v q
 dotnet build tests/WelriZa.Tests/WelriZa.Tests.csproj -nologo -v q
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 cd tests/WelriZa.Tests/bin/Debug

@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using WelriZa.Client;
 using Ixdalin_MIP_CommonLib;
-using Ixdalin_MIP_CommonLib.LogFile;
 using WelriZa.Properties;
 using VideoOS.Platform;
 using VideoOS.Platform.Admin;

@@ -1,15 +1,19 @@
 // Stand-in for the Direct3D 11 renderer behind DSDK_AIO's GPU mode (the maker's native renderer): instead of a
-// swap chain on the stage window it draws the dewarped 32-bit image onto that window with GDI+.
+// swap chain on the stage window it draws the dewarped 32-bit image onto that window with GDI+, and again whenever
+// the window repaints, as a swap chain keeps its last frame.
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
+using System.Windows.Forms;
 
 namespace Ixdalin_GPUDewarperAIO_dotNet
 {
     internal class D3D11Renderer
     {
         private IntPtr _window;
+        private Control _stage;
+        private Bitmap _last;
 
         /// <summary>
         /// The folder the renderer loads its content from. The GDI+ stand-in has no shaders to load.
@@ -19,6 +23,11 @@ namespace Ixdalin_GPUDewarperAIO_dotNet
         public bool Create(IntPtr window)
         {
             _window = window;
+            _stage = Control.FromHandle(window);
+            if (_stage != null)
+            {
+                _stage.Paint += OnPaint;
+            }
             using (Graphics.FromHwnd(window))
             {
             }
@@ -43,6 +52,11 @@ namespace Ixdalin_GPUDewarperAIO_dotNet
                 using (Graphics g = Graphics.FromHwnd(_window))
                 {
                     g.DrawImageUnscaled(image, 0, 0);
+                    lock (this)
+                    {
+                        _last?.Dispose();
+                        _last = new Bitmap(image);
+                    }
                 }
             }
             finally
@@ -52,8 +66,23 @@ namespace Ixdalin_GPUDewarperAIO_dotNet
             return true;
         }
 
+        private void OnPaint(object sender, PaintEventArgs e)
+        {
+            lock (this)
+            {
+                if (_last != null)
+                {
+                    e.Graphics.DrawImageUnscaled(_last, 0, 0);
+                }
+            }
+        }
+
         public void Release()
         {
+            if (_stage != null)
+            {
+                _stage.Paint -= OnPaint;
+            }
             _window = IntPtr.Zero;
         }
     }

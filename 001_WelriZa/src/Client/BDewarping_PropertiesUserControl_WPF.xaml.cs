@@ -31,7 +31,7 @@ namespace WelriZa.Client
                 // Presets are 1-based here; index 0 holds the reference to the current view (see
                 // Fp_DialogClosed), so list row n maps to preset n+1.
                 Preset p = _viewItemManager.GetPreset((int)i);
-                if (p.Name == BDewarping_ViewItemManager.PRESETNOTSAVED)
+                if (p.Name == BDewarping_ViewItemManager.emptyPresetString)
                 {
                     // An unsaved preset shows as "n:", the same text the clear path writes, so
                     // rows stay numbered.
@@ -102,7 +102,7 @@ namespace WelriZa.Client
             for (uint i = 1; i <= _viewItemManager.NofPresets; i++)
             {
                 Preset p = _viewItemManager.GetPreset((int)i);
-                if (p.Name == BDewarping_ViewItemManager.PRESETNOTSAVED)
+                if (p.Name == BDewarping_ViewItemManager.emptyPresetString)
                 {
                     _listBoxPresets.Items.Add(string.Format($"{i}:"));
                 }
@@ -308,7 +308,7 @@ namespace WelriZa.Client
                     }
                     else
                     { // clear preset
-                        preset.Name = BDewarping_ViewItemManager.PRESETNOTSAVED;
+                        preset.Name = BDewarping_ViewItemManager.emptyPresetString;
                         _viewItemManager.SetPreset(preset, _listBoxPresets.SelectedIndex + 1);
 
                         // change in list
@@ -331,7 +331,7 @@ namespace WelriZa.Client
             if (_listBoxPresets.SelectedIndex > -1 && _viewItemManager.SelectedCamera != null)
             {
                 Preset p = _viewItemManager.GetPreset(_listBoxPresets.SelectedIndex + 1);
-                if (p.Name == BDewarping_ViewItemManager.PRESETNOTSAVED)
+                if (p.Name == BDewarping_ViewItemManager.emptyPresetString)
                 {
                     // Only saved presets can be cleared; Save is always allowed on a selected row
                     // and overwrites it.

@@ -6,6 +6,7 @@ using WelriZa.Properties;
 using VideoOS.Platform;
 using VideoOS.Platform.Client;
 using VideoOS.Platform.Messaging;
+using Message = VideoOS.Platform.Messaging.Message;
 
 namespace WelriZa.Client
 {

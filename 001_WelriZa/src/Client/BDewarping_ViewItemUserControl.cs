@@ -1424,11 +1424,11 @@ namespace WelriZa.Client
                             {
                                 if (BDewarping_OptionsDialogPlugin.UsePNG == true)
                                 {
-                                    bitmap.Save(BDewarping_OptionsDialogPlugin.SnapshotPath + "\\" + fileName + ".png", global::System.Drawing.Imaging.ImageFormat.Png);
+                                    bitmap.Save(Path.Combine(BDewarping_OptionsDialogPlugin.SnapshotPath, fileName + ".png"), global::System.Drawing.Imaging.ImageFormat.Png);
                                 }
                                 else
                                 {
-                                    bitmap.Save(BDewarping_OptionsDialogPlugin.SnapshotPath + "\\" + fileName + ".jpg", global::System.Drawing.Imaging.ImageFormat.Jpeg);
+                                    bitmap.Save(Path.Combine(BDewarping_OptionsDialogPlugin.SnapshotPath, fileName + ".jpg"), global::System.Drawing.Imaging.ImageFormat.Jpeg);
                                 }
                             }
                             catch (Exception exc)

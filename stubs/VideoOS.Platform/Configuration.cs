@@ -82,7 +82,7 @@ namespace VideoOS.Platform
         public static Configuration Instance { get; } = new Configuration();
 
         /// <summary>
-        /// Host: adds a camera. Its id comes from its name, so it is the same camera after a restart.
+        /// Host: adds a camera, in place of one of the same name. Its id comes from its name, so it is the same camera after a restart.
         /// The recording is the frames one second apart from recordingStart (Local is converted, else taken as UTC).
         /// </summary>
         public Item AddCamera(string name, IEnumerable<string> frameFiles, DateTime recordingStart)
@@ -97,6 +97,7 @@ namespace VideoOS.Platform
             item.RecordingStart = DateTime.SpecifyKind(recordingStart.Kind == DateTimeKind.Local ? recordingStart.ToUniversalTime() : recordingStart, DateTimeKind.Utc);
             lock (_items)
             {
+                _items.RemoveAll(i => i.FQID.EqualGuids(item.FQID));
                 _items.Add(item);
             }
             return item;

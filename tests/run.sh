@@ -6,6 +6,7 @@ if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null; then
     apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-devel libgdiplus xvfb xauth >/dev/null
 fi
 dotnet build tests/WelriZa.Tests/WelriZa.Tests.csproj -nologo -v q
-runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
+packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
+runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 cd tests/WelriZa.Tests/bin/Debug
 MONO_IOMAP=all xvfb-run -a mono "$runner" WelriZa.Tests.dll -parallel none "$@"

@@ -3,13 +3,81 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Ixdalin_GPUDewarperAIO_dotNet;
 using SmartClient;
+using WelriZa.Client;
+using static WelriZa.Tests.Harness;
 
 namespace WelriZa.Tests
 {
+    /// <summary>
+    /// Tests that run the client stand-in: each test has its own store folder, and its clients exit at its end.
+    /// </summary>
+    public abstract class ClientTests : IDisposable
+    {
+        protected readonly List<string> _said = new List<string>();
+        private readonly List<ClientHost> _clients = new List<ClientHost>();
+        protected readonly string _store = NewFolder();
+
+        public void Dispose()
+        {
+            foreach (ClientHost client in _clients.Where(c => c.Definition != null))
+            {
+                client.Exit();
+            }
+        }
+
+        protected ClientHost Client(string camera, params string[] more)
+        {
+            List<string> args = new List<string> { "--store", _store, "--start", "2026-01-01T00:00:00Z" };
+            if (camera != null)
+            {
+                args.AddRange(new[] { "--camera", "Cam=" + camera });
+            }
+            args.AddRange(more);
+            ClientHost client = Start(_said, args.ToArray());
+            _clients.Add(client);
+            return client;
+        }
+
+        protected ClientHost Restart(ClientHost client, string camera, params string[] more)
+        {
+            client.Exit();
+            return Client(camera, more);
+        }
+
+        /// <summary>
+        /// Turns GPU dewarping off in the options and restarts, as the options page says.
+        /// </summary>
+        protected ClientHost CpuClient(string camera)
+        {
+            ClientHost client = Client(camera);
+            ((BDewarping_OptionsUserControl)client.OpenOptions()[0]).UseGPU = false;
+            client.OptionsOk();
+            return Restart(client, camera);
+        }
+
+        protected static DSDK_AIO Transform(ClientHost client)
+        {
+            return Get<DSDK_AIO>(client.ItemControl, "_transform");
+        }
+
+        protected static bool Shows(ClientHost client, Func<Bitmap, bool> seen)
+        {
+            return Pump(() =>
+            {
+                using (Bitmap image = Printed(client))
+                {
+                    return seen(image);
+                }
+            }, 10000);
+        }
+    }
+
     /// <summary>
     /// Starts the client stand-in as a user would, with cameras made from fisheye images the test draws, and reads
     /// what the plug-in shows. Colours as in DewarperTests: magenta near the optical axis, red, green, blue, yellow

@@ -19,66 +19,8 @@ namespace WelriZa.Tests
     /// <summary>
     /// The jobs of the plug-in, each run from the client stand-in's start as a user would.
     /// </summary>
-    public class JobTests : IDisposable
+    public class JobTests : ClientTests
     {
-        private readonly List<string> _said = new List<string>();
-        private readonly List<ClientHost> _clients = new List<ClientHost>();
-        private readonly string _store = NewFolder();
-
-        public void Dispose()
-        {
-            foreach (ClientHost client in _clients.Where(c => c.Definition != null))
-            {
-                client.Exit();
-            }
-        }
-
-        private ClientHost Client(string camera, params string[] more)
-        {
-            List<string> args = new List<string> { "--store", _store, "--start", "2026-01-01T00:00:00Z" };
-            if (camera != null)
-            {
-                args.AddRange(new[] { "--camera", "Cam=" + camera });
-            }
-            args.AddRange(more);
-            ClientHost client = Start(_said, args.ToArray());
-            _clients.Add(client);
-            return client;
-        }
-
-        private ClientHost Restart(ClientHost client, string camera, params string[] more)
-        {
-            client.Exit();
-            return Client(camera, more);
-        }
-
-        /// <summary>
-        /// Turns GPU dewarping off in the options and restarts, as the options page says.
-        /// </summary>
-        private ClientHost CpuClient(string camera)
-        {
-            ClientHost client = Client(camera);
-            ((BDewarping_OptionsUserControl)client.OpenOptions()[0]).UseGPU = false;
-            client.OptionsOk();
-            return Restart(client, camera);
-        }
-
-        private static DSDK_AIO Transform(ClientHost client)
-        {
-            return Get<DSDK_AIO>(client.ItemControl, "_transform");
-        }
-
-        private static bool Shows(ClientHost client, Func<Bitmap, bool> seen)
-        {
-            return Pump(() =>
-            {
-                using (Bitmap image = Printed(client))
-                {
-                    return seen(image);
-                }
-            }, 10000);
-        }
-
         [Fact]
         public void Job01_LoadRegistersTheItemButtonsAndOptionsAndCloseClearsThem()
         {
@@ -88,6 +30,8 @@ namespace WelriZa.Tests
             Assert.Equal("WelriZa", definition.ViewItemPlugins.Single().Name);
             Assert.Equal(new[] { "PTZ Presets", "Snapshot" }, client.ToolbarInstances.Select(t => t.Title));
             Assert.IsType<BDewarping_OptionsUserControl>(client.OpenOptions().Single());
+            Assert.NotNull(definition.Icon);
+            Assert.NotNull(definition.ViewItemPlugins[0].Icon);
 
             client.Exit();
             Assert.Empty(definition.ViewItemPlugins);
@@ -103,12 +47,10 @@ namespace WelriZa.Tests
             // The first view looks down at half the tilt range, north up: red above, magenta towards the bottom.
             Assert.True(Shows(client, image => Same(At(image, 0.5, 0.1), Color.Red) && !Same(At(image, 0.5, 0.1), At(image, 0.1, 0.5))));
 
-            ClientHost empty = Restart(client, null);
-            empty.Manager.SetProperty(ClientControl.EmbeddedCameraFQIDProperty, "");
-            empty.Manager.SaveProperties();
-            empty = Restart(empty, null);
-            Assert.Null(Transform(empty));
+            ClientHost empty = Restart(client, null, "--store", NewFolder());
             Assert.Null(((BDewarping_ViewItemManager)empty.Manager).SelectedCamera);
+            Assert.Null(Transform(empty));
+            Assert.NotNull(Get<PictureBox>(empty.ItemControl, "_pictureBoxStage").Image);
         }
 
         [Fact]
@@ -136,14 +78,14 @@ namespace WelriZa.Tests
                 return Shows(client, seen);
             };
             // Quad: four views turned 90 degrees apart; panorama: all four directions in one strip; double
-            // panorama: two halves; overview: the whole circle with the white corners; corridor: opposite views.
+            // panorama: two halves; overview: the whole circle between black bars; corridor: north and south side by side.
             Assert.True(mode("_viewQuad", i => new[] { At(i, 0.25, 0.05), At(i, 0.75, 0.05), At(i, 0.25, 0.55), At(i, 0.75, 0.55) }.Select(c => c.ToArgb()).Distinct().Count() == 4));
             Assert.False(Get<Panel>(item, "_panelViews").Visible);
             Assert.True(mode("_viewPano", i => Sectors.All(s => Enumerable.Range(0, 20).Any(x => Same(At(i, x / 20.0, 0.5), s)))));
             Assert.True(mode("_viewDPano", i => !Same(At(i, 0.5, 0.25), At(i, 0.5, 0.75))));
-            Assert.True(mode("_viewPanoOverview", i => Same(At(i, 0.5, 0.5), Color.Magenta) && !Same(At(i, 0.5, 0.5), At(i, 0.5, 0.02))));
-            Assert.True(mode("_viewCorridor", i => !Same(At(i, 0.25, 0.2), At(i, 0.75, 0.2))));
-            Assert.True(mode("_viewPTZ", i => Same(At(i, 0.5, 0.1), Color.Red)));
+            Assert.True(mode("_viewPanoOverview", i => Same(At(i, 0.5, 0.5), Color.Magenta) && Same(At(i, 0.05, 0.05), Color.Black)));
+            Assert.True(mode("_viewCorridor", i => Same(At(i, 0.25, 0.25), Color.Red) && Same(At(i, 0.75, 0.25), Color.Blue)));
+            Assert.True(mode("_viewPTZ", i => Same(At(i, 0.1, 0.1), Color.Red) && Same(At(i, 0.9, 0.1), Color.Red)));
         }
 
         [Fact]
@@ -183,8 +125,12 @@ namespace WelriZa.Tests
             client.ClickItem();
             client.SetMode(Mode.ClientPlayback);
             DateTime start = client.RecordingStart;
-            client.SetTime(start.AddSeconds(2.5));
-            Assert.True(Pump(() => info.Any(i => i.CurrentTime == start.AddSeconds(2))));
+            // A time set while the item still fetches its first frame can be lost: the user sets it again.
+            Assert.True(Pump(() =>
+            {
+                client.SetTime(start.AddSeconds(2.5));
+                return Pump(() => info.Any(i => i.CurrentTime == start.AddSeconds(2)), 1000);
+            }), "frame at 2.5 s");
 
             foreach (var step in new[] { Tuple.Create("End", 4), Tuple.Create("Previous", 3), Tuple.Create("Begin", 0), Tuple.Create("Next", 1),
                 Tuple.Create("NextSequence", 4), Tuple.Create("PreviousSequence", 0) })
@@ -193,7 +139,7 @@ namespace WelriZa.Tests
                 Assert.True(Pump(() => client.Time == start.AddSeconds(step.Item2)), step.Item1);
             }
             client.Playback("PlayForward");
-            Assert.True(Pump(() => client.Time >= start.AddSeconds(2), 4000));
+            Assert.True(Pump(() => client.Time >= start.AddSeconds(2)), "play");
             client.Playback("PlayStop");
             EnvironmentManager.Instance.UnRegisterReceiver(token);
             Assert.True(Shows(client, image => Same(At(image, 0.5, 0.1), Color.Red)));

@@ -302,8 +302,6 @@ namespace VideoOS.Platform.Client
 
         public event EventHandler ClickEvent;
 
-        public event EventHandler DoubleClickEvent;
-
         public virtual bool ShowToolbar
         {
             get { return true; }
@@ -336,13 +334,11 @@ namespace VideoOS.Platform.Client
             }
         }
 
+        /// <summary>
+        /// The client would maximize the item; its one view has nothing to maximize into.
+        /// </summary>
         protected void FireDoubleClickEvent()
         {
-            EventHandler handler = DoubleClickEvent;
-            if (handler != null)
-            {
-                handler(this, EventArgs.Empty);
-            }
         }
     }
 

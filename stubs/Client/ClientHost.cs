@@ -36,7 +36,8 @@ namespace SmartClient
         private readonly Dictionary<Mode, RadioButton> _modeButtons = new Dictionary<Mode, RadioButton>();
         private readonly ToolStrip _itemBar = new ToolStrip { Dock = DockStyle.None, GripStyle = ToolStripGripStyle.Hidden, Anchor = AnchorStyles.Top | AnchorStyles.Right };
         private readonly Panel _view = new Panel { Dock = DockStyle.Fill };
-        private readonly Panel _setupPanel = new Panel { Dock = DockStyle.Right, Width = 320, AutoScroll = true, Visible = false };
+        private readonly Panel _setupPanel = new Panel { Dock = DockStyle.Right, Width = 320, AutoScroll = true, Visible = false,
+            BackColor = SystemColors.Control, ForeColor = SystemColors.ControlText };
         private readonly Label _status = new Label { Dock = DockStyle.Bottom, Height = 22, TextAlign = ContentAlignment.MiddleLeft };
         private readonly System.Windows.Forms.Timer _playTimer = new System.Windows.Forms.Timer { Interval = 1000 };
         private readonly List<object> _receivers = new List<object>();
@@ -415,7 +416,7 @@ namespace SmartClient
         private void ApplyTheme()
         {
             Theme theme = ClientControl.Instance.Theme;
-            foreach (Control control in new Control[] { this, _bar, _playBar, _view, _setupPanel, _status, _itemBar })
+            foreach (Control control in new Control[] { this, _bar, _playBar, _view, _status, _itemBar })
             {
                 control.BackColor = theme.BackgroundColor;
                 control.ForeColor = theme.TextColor;

@@ -105,6 +105,13 @@ namespace VideoOS.Platform.Client
         {
             control.BackColor = _theme.BackgroundColor;
             control.ForeColor = _theme.TextColor;
+            ToolStrip strip = control as ToolStrip;
+            if (strip != null)
+            {
+                // Under Mono a ToolStrip hides Control's colours with its own, which its drop-down is drawn with.
+                strip.BackColor = _theme.BackgroundColor;
+                strip.ForeColor = _theme.TextColor;
+            }
         }
     }
 }

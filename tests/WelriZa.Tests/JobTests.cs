@@ -118,19 +118,19 @@ namespace WelriZa.Tests
         [Fact]
         public void Job06_PlaybackShowsTheRecordingAndStepsMoveTheClientsTime()
         {
-            ClientHost client = Client(Fisheye(5));
+            ClientHost client = Client(Fisheye(5, 1024));
             List<PlaybackTimeInformationData> info = new List<PlaybackTimeInformationData>();
             object token = EnvironmentManager.Instance.RegisterReceiver((m, d, s) => { info.Add((PlaybackTimeInformationData)m.Data); return null; },
                 new MessageIdFilter(MessageId.SmartClient.PlaybackDeviceInformation));
             client.ClickItem();
-            client.SetMode(Mode.ClientPlayback);
             DateTime start = client.RecordingStart;
-            // A time set while the item still fetches its first frame can be lost: the user sets it again.
-            Assert.True(Pump(() =>
-            {
-                client.SetTime(start.AddSeconds(2.5));
-                return Pump(() => info.Any(i => i.CurrentTime == start.AddSeconds(2)), 1000);
-            }), "frame at 2.5 s");
+            // Typed in Live, the time reaches the item once: the client, busy, sends it while the item fetches its first frame.
+            client.SetTime(start.AddSeconds(2.5));
+            object busy = EnvironmentManager.Instance.RegisterReceiver((m, d, s) => System.Threading.SpinWait.SpinUntil(() =>
+                Get<DateTime>(client.ItemControl, "_nextToFetchTime") == DateTime.MinValue, 2000), new MessageIdFilter(MessageId.System.ModeChangedIndication));
+            client.SetMode(Mode.ClientPlayback);
+            EnvironmentManager.Instance.UnRegisterReceiver(busy);
+            Assert.True(Pump(() => info.Any(i => i.CurrentTime == start.AddSeconds(2))), "frame at 2.5 s");
 
             foreach (var step in new[] { Tuple.Create("End", 4), Tuple.Create("Previous", 3), Tuple.Create("Begin", 0), Tuple.Create("Next", 1),
                 Tuple.Create("NextSequence", 4), Tuple.Create("PreviousSequence", 0) })

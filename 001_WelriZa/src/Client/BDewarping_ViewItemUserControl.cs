@@ -958,6 +958,7 @@ namespace WelriZa.Client
 
                             if (bitmapData != null)
                             {
+                                _nextToFetchTime = DateTime.MinValue;
                                 ShowBitmap(bitmapData);
                                 // After a step, the client timeline is moved to the frame actually
                                 // shown, because stepping starts here and not in the client.
@@ -1116,7 +1117,9 @@ namespace WelriZa.Client
                     }
                 }
             }
-            _nextToFetchTime = bitmapData.DateTime;
+            // The frame shown becomes the request, so a redisplay fetches it again, unless a new time
+            // was posted while it was fetched: that one is served next.
+            if (_nextToFetchTime == DateTime.MinValue) _nextToFetchTime = bitmapData.DateTime;
             _currentTimeInformation = new PlaybackTimeInformationData { Item = _selectedItem.FQID, CurrentTime = bitmapData.DateTime, NextTime = bitmapData.NextDateTime, PreviousTime = bitmapData.PreviousDateTime };
             if (Selected) EnvironmentManager.Instance.SendMessage(new Message(MessageId.SmartClient.PlaybackDeviceInformation, _currentTimeInformation), null, _viewItemManager.FQID);
 

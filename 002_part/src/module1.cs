@@ -2975,7 +2975,7 @@ internal unsafe partial class Module1
                             System.IntPtr grown = Marshal.ReAllocHGlobal(new System.IntPtr((void*)begin), new System.IntPtr((int)(*__pexit_list_size * 4u + 8u)));
                             end = (delegate*<void>*)((nint)grown.ToPointer() - (nint)begin + (nint)end);
                             begin = (delegate*<void>*)grown.ToPointer();
-                            *__pexit_list_size = *__pexit_list_size + 4u;
+                            *__pexit_list_size = *__pexit_list_size + 2u;
                         }
                     }
                     *end = func;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Ixdalin_GPUDewarperAIO_dotNet;
 using SmartClient;
@@ -33,7 +34,9 @@ namespace WelriZa.Tests
             Assert.NotNull(definition.Icon);
             Assert.NotNull(definition.ViewItemPlugins[0].Icon);
 
+            ViewItemUserControl item = client.ItemControl;
             client.Exit();
+            Assert.DoesNotContain(Get<List<Tuple<MessageReceiver, MessageIdFilter>>>(EnvironmentManager.Instance, "_receivers"), r => r.Item1.Target == item);
             Assert.Empty(definition.ViewItemPlugins);
             Assert.Empty(definition.ViewItemToolbarPlugins);
             Assert.Empty(definition.OptionsDialogPlugins);
@@ -138,6 +141,18 @@ namespace WelriZa.Tests
                 client.Playback(step.Item1);
                 Assert.True(Pump(() => client.Time == start.AddSeconds(step.Item2)), step.Item1);
             }
+            // A frame that fails to draw is reported, and the next step is still served.
+            FieldInfo renderer = typeof(DSDK_AIO).GetField("_renderer", BindingFlags.Instance | BindingFlags.NonPublic);
+            object drawing = renderer.GetValue(Transform(client));
+            PictureBox error = Get<PictureBox>(client.ItemControl, "_pictureBoxStage");
+            Pump(() => !error.Visible);
+            renderer.SetValue(Transform(client), null);
+            client.Playback("Next");
+            Assert.True(Pump(() => error.Visible), "draw error");
+            renderer.SetValue(Transform(client), drawing);
+            Pump(() => Get<object>(client.ItemControl, "_nextCommand").ToString() == "None");
+            client.Playback("End");
+            Assert.True(Pump(() => client.Time == start.AddSeconds(4)), "step after the error");
             client.Playback("PlayForward");
             Assert.True(Pump(() => client.Time >= start.AddSeconds(2)), "play");
             client.Playback("PlayStop");
@@ -181,6 +196,7 @@ namespace WelriZa.Tests
             });
             Assert.Equal("Other", manager.SelectedCamera.Name);
             Assert.Single(dialogs);
+            Assert.True(Get<Control>(properties, "_presetBox").Visible);
 
             ListBox presets = Get<ListBox>(properties, "_listBoxPresets");
             Assert.Equal(Enumerable.Range(1, 16).Select(i => i + ":"), presets.Items.Cast<string>());

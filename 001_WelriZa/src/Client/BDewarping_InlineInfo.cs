@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Linq;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 
@@ -184,8 +185,15 @@ namespace WelriZa.Client
                     {
                         return false;
                     }
-                    // Only a single-byte payload size is read.
-                    byte seiLen = rawData[curPos];
+                    // The payload size is a run of 0xFF bytes, each adding 255, ended by a byte
+                    // below 255.
+                    int seiLen = 0;
+                    while (rawData[curPos] == 0xFF && curPos + 1 + UUID_ISO_IEC_11578_IXDALIN.Length < rawData.Length)
+                    {
+                        seiLen += 255;
+                        curPos++;
+                    }
+                    seiLen += rawData[curPos];
                     curPos++;
                     Buffer.BlockCopy(rawData, curPos, _detectedSei, 0, UUID_ISO_IEC_11578_IXDALIN.Length);
 
@@ -423,8 +431,8 @@ namespace WelriZa.Client
                         Array.Reverse(val, pos, 2);
                         pos++; pos++;
 
-                        //Check if data length is out of limits.
-                        if ((length + pos - 4) > val.Count())
+                        //Check if data length is out of limits; a record holds at least its header.
+                        if (length < 4 || (length + pos - 4) > val.Count())
                         {
                             _wrongCodec = true;
                             return false;
@@ -437,10 +445,12 @@ namespace WelriZa.Client
                                 {
                                     if (length == 8)
                                     {
-                                        // BitConverter reads these values little-endian, with no
-                                        // reversal.
+                                        // Values are big-endian like the record header, so each is
+                                        // reversed for BitConverter and then reversed back.
+                                        Array.Reverse(val, pos, 4);
                                         _panAngle = 9.58738e-05f * Convert.ToSingle(
                                             BitConverter.ToUInt32(val, pos));
+                                        Array.Reverse(val, pos, 4);
                                         _mountingInfoAvailable = true;
                                     }
                                     break;
@@ -450,12 +460,18 @@ namespace WelriZa.Client
                                 {
                                     if (length == 16)
                                     {
+                                        Array.Reverse(val, pos, 4);
                                         _panAngle = 9.58738e-05f * Convert.ToSingle(
                                             BitConverter.ToUInt32(val, pos));
+                                        Array.Reverse(val, pos, 4);
+                                        Array.Reverse(val, pos + 4, 4);
                                         _tiltAngle = 9.58738e-05f * Convert.ToSingle(
                                             BitConverter.ToUInt32(val, pos + 4));
+                                        Array.Reverse(val, pos + 4, 4);
+                                        Array.Reverse(val, pos + 8, 4);
                                         _rollAngle = 9.58738e-05f * Convert.ToSingle(
                                             BitConverter.ToUInt32(val, pos + 8));
+                                        Array.Reverse(val, pos + 8, 4);
                                         _mountingInfoAvailable = true;
                                     }
                                     break;
@@ -466,10 +482,10 @@ namespace WelriZa.Client
                                     if (length > 4)
                                     {
                                         // The string offset is pos times two because each byte is
-                                        // two hex characters.
-                                        string temp = receivedData.Substring(pos * 2);
+                                        // two hex characters; only this record's value is taken.
+                                        string temp = receivedData.Substring(pos * 2, (length - 4) * 2);
                                         _panAngle = 9.58738e-05f * Single.Parse(
-                                            Encoding.ASCII.GetString(FromHex(temp)));
+                                            Encoding.ASCII.GetString(FromHex(temp)), CultureInfo.InvariantCulture);
                                         _mountingInfoAvailable = true;
                                     }
                                     break;
@@ -481,13 +497,13 @@ namespace WelriZa.Client
                                     {
                                         // 3b is the hex form of ';', so the ASCII values are split
                                         // on semicolons.
-                                        string[] temp = receivedData.Substring(pos * 2).Split(new string[] { "3b" }, StringSplitOptions.None);
+                                        string[] temp = receivedData.Substring(pos * 2, (length - 4) * 2).Split(new string[] { "3b" }, StringSplitOptions.None);
                                         _panAngle = 9.58738e-05f * Single.Parse(
-                                            Encoding.ASCII.GetString(FromHex(temp[0])));
+                                            Encoding.ASCII.GetString(FromHex(temp[0])), CultureInfo.InvariantCulture);
                                         _tiltAngle = 9.58738e-05f * Single.Parse(
-                                            Encoding.ASCII.GetString(FromHex(temp[1])));
+                                            Encoding.ASCII.GetString(FromHex(temp[1])), CultureInfo.InvariantCulture);
                                         _rollAngle = 9.58738e-05f * Single.Parse(
-                                            Encoding.ASCII.GetString(FromHex(temp[2])));
+                                            Encoding.ASCII.GetString(FromHex(temp[2])), CultureInfo.InvariantCulture);
                                         _mountingInfoAvailable = true;
                                     }
                                     break;
@@ -532,8 +548,8 @@ namespace WelriZa.Client
                         Array.Reverse(val, pos, 2);
                         pos++; pos++;
 
-                        //Check if data length is out of limits.
-                        if ((length + pos - 4) > val.Count())
+                        //Check if data length is out of limits; a record holds at least its header.
+                        if (length < 4 || (length + pos - 4) > val.Count())
                         {
                             _wrongCodec = true;
                             return false;
@@ -545,9 +561,9 @@ namespace WelriZa.Client
                                 {
                                     if (length > 4)
                                     {
-                                        // All text from this point to the end is split, not only
-                                        // this record, so later records add values too.
-                                        string[] lensDistortionXY_dim = receivedData.Substring(pos * 2).Split(new string[] { "3b" }, StringSplitOptions.None);
+                                        // Only this record's text is split, so later records add
+                                        // no values here.
+                                        string[] lensDistortionXY_dim = receivedData.Substring(pos * 2, (length - 4) * 2).Split(new string[] { "3b" }, StringSplitOptions.None);
                                         for (int X = 0; X < lensDistortionXY_dim.Length; X++)
                                         {
                                             if (lensDistortionXY_dim[X] != null)
@@ -555,7 +571,7 @@ namespace WelriZa.Client
                                                 byte[] result_ = FromHex(lensDistortionXY_dim[X]);
                                                 // Values that fail to parse are skipped; the lists
                                                 // grow with each reply and are never cleared.
-                                                if (Double.TryParse(Encoding.ASCII.GetString(result_), out result1) == true)
+                                                if (Double.TryParse(Encoding.ASCII.GetString(result_), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result1) == true)
                                                     _lensX_Y.Add(result1);
                                             }
                                         }
@@ -568,13 +584,13 @@ namespace WelriZa.Client
                                 {
                                     if (length > 4)
                                     {
-                                        string[] radius_angle = receivedData.Substring(pos * 2).Split(new string[] { "3b" }, StringSplitOptions.None);
+                                        string[] radius_angle = receivedData.Substring(pos * 2, (length - 4) * 2).Split(new string[] { "3b" }, StringSplitOptions.None);
                                         for (int X = 0; X < radius_angle.Length; X++)
                                         {
                                             if (radius_angle[X] != null)
                                             {
                                                 byte[] result_ = FromHex(radius_angle[X]);
-                                                if (Double.TryParse(Encoding.ASCII.GetString(result_), out result1) == true)
+                                                if (Double.TryParse(Encoding.ASCII.GetString(result_), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result1) == true)
                                                     _radius_angle.Add(result1);
                                             }
                                         }

@@ -22,6 +22,7 @@ namespace WelriZa.Client
         /// </summary>
         internal static Dictionary<string, string> _SeiMap;
         internal static Mutex _dictMutex;
+        private static int _instances;
 
         private const string propUseGPU = "WelriZa.ODP.UseGPU";
         private const string propSnapPath = "WelriZa.ODP.SnapPath";
@@ -38,15 +39,22 @@ namespace WelriZa.Client
         internal static string SnapshotPath { get; set; }
 
         /// <summary>
-        /// Writes the current values back, then empties the shared map and drops the mutex. The
-        /// next constructor recreates both.
+        /// Writes the current values back; the last instance then empties the shared map and drops
+        /// the mutex. The next constructor recreates both. Nothing thrown here may leave the
+        /// finalizer thread.
         /// </summary>
         ~BDewarping_OptionsDialogPlugin()
         {
-            DumpProperties();
+            try
+            {
+                DumpProperties();
+            }
+            catch
+            {
+            }
             _userControl = null;
 
-            if (_SeiMap != null)
+            if (Interlocked.Decrement(ref _instances) == 0 && _SeiMap != null)
             {
                 _SeiMap.Clear();
                 _SeiMap = null;
@@ -58,6 +66,7 @@ namespace WelriZa.Client
 
         public BDewarping_OptionsDialogPlugin()
         {
+            Interlocked.Increment(ref _instances);
             if (_SeiMap == null)
             {
                 _SeiMap = new Dictionary<string, string>();
@@ -149,8 +158,7 @@ namespace WelriZa.Client
             // Stays null when no path has been stored.
             SnapshotPath = GetProperty(propSnapPath);
 
-            // Dictionary.Add throws on a key already present, so this relies on the shared map
-            // being empty when the constructor runs.
+            // A key the shared map already holds takes the stored value.
             ICollection keys = GetPropertyKeys();
             if (keys != null)
             {
@@ -160,7 +168,7 @@ namespace WelriZa.Client
                     if (s.Contains(propSeiString))
                     {
                         var val = GetProperty(s);
-                        _SeiMap.Add(s, val);
+                        _SeiMap[s] = val;
                     }
                 }
             }
@@ -211,10 +219,12 @@ namespace WelriZa.Client
 
             if (_SeiMap != null)
             {
+                _dictMutex.WaitOne();
                 foreach (KeyValuePair<string, string> pair in _SeiMap)
                 {
                     SetProperty(pair.Key, pair.Value);
                 }
+                _dictMutex.ReleaseMutex();
 
                 SaveProperties(false);
             }
@@ -263,7 +273,9 @@ namespace WelriZa.Client
         internal static string GetCameraSEI(Guid CamId)
         {
             string val;
+            _dictMutex.WaitOne();
             _SeiMap.TryGetValue(propSeiString + CamId.ToString(), out val);
+            _dictMutex.ReleaseMutex();
             return val;
         }
         /// <summary>

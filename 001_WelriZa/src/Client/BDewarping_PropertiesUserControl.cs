@@ -110,9 +110,10 @@ namespace WelriZa.Client
 			{
 				_viewItemManager.SelectedCamera = itemPickerForm.SelectedItem;
 				buttonSelect.Text = _viewItemManager.SelectedCamera.Name;
-				// A newly picked camera hides the presets until the next Init.
-				_presetBox.Visible = false;
+				// A camera is now chosen, so the presets are shown, as Init does.
+				_presetBox.Visible = true;
 			}
+			itemPickerForm.Dispose();
 
 			// A closable warning is raised when there are more than 20 plug-in instances overall,
 			// or more than 9 counted by the view item control. It is skipped when warnings are
@@ -190,6 +191,7 @@ namespace WelriZa.Client
 			fp.ShowDialog(this);
 			sp.DialogClosed -= new DialogClosedHandler(fp_DialogClosed);
 			sp = null;
+			fp.Dispose();
 		}
 
 		void fp_DialogClosed(object sender, EventArgs e)

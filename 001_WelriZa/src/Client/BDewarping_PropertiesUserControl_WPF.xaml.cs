@@ -94,9 +94,10 @@ namespace WelriZa.Client
             }
 
             _viewItemManager = viewItemManager;
-            // Close set _listBoxPresets to null; InitializeComponent is called again before the
-            // list is filled so the fields are wired up.
+            // Close set _listBoxPresets to null. InitializeComponent returns at once on a control
+            // that is already loaded, so the list is found again by its name before it is filled.
             InitializeComponent();
+            _listBoxPresets = (ListBox)FindName("_listBoxPresets");
 
             // fill _listBoxPresets
             for (uint i = 1; i <= _viewItemManager.NofPresets; i++)
@@ -232,10 +233,10 @@ namespace WelriZa.Client
                 _viewItemManager.SelectedCamera = f.SelectedItem;
 
                 _buttonSelect.Content = _viewItemManager.SelectedCamera.Name;
-                // Hides the preset controls after a camera is chosen; they become visible again
-                // through Init or when the preset dialog closes.
-                PresetControlsVisibility(Visibility.Hidden);
+                // A camera is now chosen, so the preset controls are shown, as Init does.
+                PresetControlsVisibility(Visibility.Visible);
             }
+            f.Dispose();
 
             // The warning runs whether or not the picker was accepted, and fires only above 9
             // instances, so 10 is the first count that warns.

@@ -44,7 +44,7 @@ namespace WelriZa.Client
 			for (int i = 0; i <= _maxNofPresets; i++)
 				_presets.Add(new Preset());
 			_selectedCameraString = "";
-			_count++;
+			System.Threading.Interlocked.Increment(ref _count);
 			_mounting = "Ceiling";
 			_model = "Ixdalin IP panoramic 7000; 360";
 		}
@@ -56,12 +56,12 @@ namespace WelriZa.Client
 		~BDewarping_ViewItemManager()
 		{
 			_presets.Clear();
-			_count--;
+			System.Threading.Interlocked.Decrement(ref _count);
 		}
 
 		public static UInt32 InstanceCount()
 		{
-			return _count;
+			return (UInt32)_count;
 		}
 
 		public const UInt16 _maxNofPresets = 16;
@@ -72,7 +72,7 @@ namespace WelriZa.Client
 		/// Name of an unused slot, compared by value.
 		/// </summary>
 		public const string emptyPresetString = "1105DD03-B556-4312-A971-AE6C34EB159F";
-		private static UInt32 _count = 0;
+		private static int _count = 0;
 
 		/// <summary>
 		/// Settings are kept per camera because each key appends the camera FQID XML. For example,

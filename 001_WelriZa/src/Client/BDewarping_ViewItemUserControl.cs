@@ -34,7 +34,7 @@ namespace WelriZa.Client
         enum MyPlayCommand { None, Start, End, NextSequence, PrevSequence, NextFrame, PrevFrame }
 
         private static RcpCommand _RcpCommand = new RcpCommand();
-        private static uint _count = 0;
+        private static int _count = 0;
 
         private delegate int doProcessingDelegate(IntPtr scan0, int width, int height, int stride);
 
@@ -92,7 +92,7 @@ namespace WelriZa.Client
             // _count is static and counts instances across all view items. It is decremented in
             // the finalizer, so an instance stays counted until it is collected, not merely until
             // Close.
-            _count++;
+            Interlocked.Increment(ref _count);
 
             _viewItemManager = viewItemManager;
             InitializeComponent();
@@ -236,12 +236,12 @@ namespace WelriZa.Client
         /// </summary>
         ~BDewarping_ViewItemUserControl()
         {
-            _count--;
+            Interlocked.Decrement(ref _count);
         }
 
         public static uint InstanceCount()
         {
-            return _count;
+            return (uint)_count;
         }
 
         private void SetUpApplicationEventListeners()
@@ -407,16 +407,12 @@ namespace WelriZa.Client
                         return;
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    // Only an access violation resets the transform here. Any other exception from
-                    // Init is swallowed, and _transform stays as created.
-                    if (ex is AccessViolationException)
-                    {
-                        ShowError("Error while initializing the dewarping component.", string.Empty);
-                        closeTransform();
-                        return;
-                    }
+                    // Any exception from Init, an access violation too, resets the transform.
+                    ShowError("Error while initializing the dewarping component.", string.Empty);
+                    closeTransform();
+                    return;
                 }
             }
 
@@ -520,6 +516,9 @@ namespace WelriZa.Client
                 }
                 _transform = null;
             }
+            EnvironmentManager.Instance.UnRegisterReceiver(_ResponseMessageParser);
+            _ResponseMessageParser = null;
+
             // Once these are null, RetrieveSeiConfigFromOptions returns early and no new transform
             // receives a config.
             m_dewarperConfig = null;
@@ -981,6 +980,7 @@ namespace WelriZa.Client
                                 ShowError(e.Message, string.Empty);
                             }
                             err = true;
+                            _requestInProgress = false;
                             _bitmapVideoSourceNext = _bitmapVideoSource;
                             _bitmapVideoSource = null;
                             continue;
@@ -1046,6 +1046,7 @@ namespace WelriZa.Client
                                         ShowError(e.Message, string.Empty);
                                     }
                                     err = true;
+                                    _requestInProgress = false;
                                     _bitmapVideoSourceNext = _bitmapVideoSource;
                                     _bitmapVideoSource = null;
                                 }
@@ -1084,17 +1085,22 @@ namespace WelriZa.Client
             SolidBrush backColor = new SolidBrush(ClientControl.Instance.Theme.BackgroundColor);
             SolidBrush foreColor = new SolidBrush(ClientControl.Instance.Theme.TextColor);
 
+            Drawing.Font font = new Drawing.Font(Drawing.FontFamily.GenericSansSerif, 10);
+
             g.FillRectangle(backColor, 0, 0, bitmap.Width, bitmap.Height);
-            g.DrawString(errorText, new Drawing.Font(Drawing.FontFamily.GenericSansSerif, 10), foreColor, new Drawing.PointF(20.0F, 20.0F));
+            g.DrawString(errorText, font, foreColor, new Drawing.PointF(20.0F, 20.0F));
             if (!string.IsNullOrEmpty(errorText2))
             {
-                g.DrawString(errorText2, new Drawing.Font(Drawing.FontFamily.GenericSansSerif, 10), foreColor, new Drawing.PointF(20.0F, 40.0F));
+                g.DrawString(errorText2, font, foreColor, new Drawing.PointF(20.0F, 40.0F));
             }
             g.Dispose();
+            font.Dispose();
 
             // The error image is drawn at the stage size and then scaled to the size of
-            // pictureBox.
+            // pictureBox. The image it replaces is released.
+            Image oldImage = _pictureBoxStage.Image;
             _pictureBoxStage.Image = new Drawing.Bitmap(bitmap, pictureBox.Size);
+            if (oldImage != null) oldImage.Dispose();
 
             bitmap.Dispose();
             backColor.Dispose();
@@ -1124,7 +1130,8 @@ namespace WelriZa.Client
             if (Selected) EnvironmentManager.Instance.SendMessage(new Message(MessageId.SmartClient.PlaybackDeviceInformation, _currentTimeInformation), null, _viewItemManager.FQID);
 
             // This stays true while the frame is being drawn. The fetch loop checks it and starts
-            // no new request in the meantime. ShowBitmap2 clears it again.
+            // no new request in the meantime. ShowBitmap2 clears it again, or the fetch loop when
+            // drawing throws.
             _requestInProgress = true;
 
             ShowBitmap2(bitmapData);
@@ -1305,24 +1312,34 @@ namespace WelriZa.Client
                                 return;
                             }
 
-                            // Only creation of the transform is guarded by the mutex. doProcessing
-                            // then runs outside it, and if the wait times out the frame is
-                            // processed with whatever transform exists.
-                            if (_transformMutex.WaitOne(1000))
+                            // Creation of the transform is guarded by the mutex. In GPU mode the
+                            // frame is drawn on this thread, so the mutex is held until doProcessing
+                            // is done and the transform is not destroyed meanwhile; CPU mode draws
+                            // on the UI thread and releases it first. If the wait times out the
+                            // frame is processed with whatever transform exists.
+                            bool locked = _transformMutex.WaitOne(1000);
+                            if (locked)
                             {
                                 if (_transform == null && !_errorRecoveryNeeded)
                                 {
                                     doTransformInit();
                                 }
-                                _transformMutex.ReleaseMutex();
+                                if (!_useGPU) _transformMutex.ReleaseMutex();
                             }
                             // In CPU mode this blocks until the UI thread has drawn the frame.
                             // liveContent is disposed only after that.
-                            doProcessing(liveContent.GetPlanePointer(0),
-                                liveContent.GetPlaneWidth(0),
-                                liveContent.GetPlaneHeight(0),
-                                liveContent.GetPlaneStride(0)
-                                );
+                            try
+                            {
+                                doProcessing(liveContent.GetPlanePointer(0),
+                                    liveContent.GetPlaneWidth(0),
+                                    liveContent.GetPlaneHeight(0),
+                                    liveContent.GetPlaneStride(0)
+                                    );
+                            }
+                            finally
+                            {
+                                if (locked && _useGPU) _transformMutex.ReleaseMutex();
+                            }
                             liveContent.Dispose();
                         }
                     }
@@ -1776,9 +1793,12 @@ namespace WelriZa.Client
                 _transform.GetImageData(dataPtr, ref width, ref height, ref stride, ref size);
 
                 // The bitmap is built over the unmanaged buffer with the width, height and stride
-                // reported by GetImageData, so the buffer must stay allocated while the bitmap is
-                // in use.
-                return new Bitmap((int)width, (int)height, (int)stride, Drawing.Imaging.PixelFormat.Format32bppArgb, dataPtr);
+                // reported by GetImageData. A copy is returned, so the buffer is freed here.
+                Bitmap view = new Bitmap((int)width, (int)height, (int)stride, Drawing.Imaging.PixelFormat.Format32bppArgb, dataPtr);
+                Bitmap image = new Bitmap(view);
+                view.Dispose();
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(dataPtr);
+                return image;
 
             }
             else

@@ -2,6 +2,8 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Ixdalin_GPUDewarperAIO_dotNet;
 using SmartClient;
@@ -50,7 +52,7 @@ namespace WelriZa.Tests
 
             // A second instance, as after the client's Close and Init, loads the stored setting; then it is collected.
             Exception failed = null;
-            System.Threading.Thread second = new System.Threading.Thread(() =>
+            Thread second = new Thread(() =>
             {
                 try { Activator.CreateInstance(plugin.GetType(), true); } catch (Exception e) { failed = e; }
             });
@@ -73,7 +75,7 @@ namespace WelriZa.Tests
             Func<string, object> read = (reply) =>
             {
                 object info = Activator.CreateInstance(type, true);
-                var parse = System.Threading.Tasks.Task.Run(() => type.GetMethod("parseResponse").Invoke(info, new object[] { reply }));
+                var parse = Task.Run(() => type.GetMethod("parseResponse").Invoke(info, new object[] { reply }));
                 Assert.True(parse.Wait(5000), "parse ends");
                 return info;
             };
@@ -82,8 +84,8 @@ namespace WelriZa.Tests
             Func<int, string, string> record = (kind, hex) => (4 + hex.Length / 2).ToString("x4") + kind.ToString("x4") + hex;
             const string padding = "0000000000000000";
             const float unit = 9.58738e-05f;
-            CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
-            System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
             try
             {
                 object angles = read(xml("0x0be5", record(2, "00004000" + "00008000" + "00000000")));
@@ -100,7 +102,7 @@ namespace WelriZa.Tests
             }
             finally
             {
-                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                Thread.CurrentThread.CurrentCulture = culture;
             }
 
             // An SEI payload of 256 bytes gives its size as 0xFF and 0x01.

@@ -9,7 +9,7 @@ internal unsafe partial class Module1
     /// code can hold pointers to it. The same applies to every field below.
     /// </summary>
     [System.Runtime.CompilerServices.FixedAddressValueType]
-    internal static e.Progress VtablesProgress;
+    internal static CrtImplementationDetails.Progress VtablesProgress;
 
     /// <summary>
     /// DomainUnload sets this to 1 when cleanup starts, and later unload notifications see it and
@@ -19,19 +19,19 @@ internal unsafe partial class Module1
     internal static int CurrentDomainUninitialized;
 
     [System.Runtime.CompilerServices.FixedAddressValueType]
-    internal static e.Progress NativeProgress;
+    internal static CrtImplementationDetails.Progress NativeProgress;
 
     [System.Runtime.CompilerServices.FixedAddressValueType]
     internal static int CurrentDomainInitialized;
 
     [System.Runtime.CompilerServices.FixedAddressValueType]
-    internal static e.Progress PerProcessProgress;
+    internal static CrtImplementationDetails.Progress PerProcessProgress;
 
     [System.Runtime.CompilerServices.FixedAddressValueType]
     internal static bool DomainEntered;
 
     [System.Runtime.CompilerServices.FixedAddressValueType]
-    internal static e.Progress PerAppDomainProgress;
+    internal static CrtImplementationDetails.Progress PerAppDomainProgress;
 
     /// <summary>
     /// Holds an encoded pointer, as written by _initatexit_app_domain. Decode it with DecodePointer
@@ -105,11 +105,11 @@ internal unsafe partial class Module1
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern void DeleteHeldObject(std.fr* p0);
+    internal static extern void DeleteHeldObject(std.HeldObject* p0);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern std.ii* ConstructPairValue(std.ii* p0);
+    internal static extern std.ByteVectorVal* ConstructPairValue(std.ByteVectorVal* p0);
 
     [DllImport("ucrtbase.dll", EntryPoint = "_invalid_parameter_noinfo_noreturn", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -189,57 +189,57 @@ internal unsafe partial class Module1
     [DllImport("MSVCP140.dll", EntryPoint = "OstreamWriteFloat", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern std.gb* OstreamWriteFloat(std.gb* p0, float p1);
+    internal static extern std.ostream* OstreamWriteFloat(std.ostream* p0, float p1);
 
     [DllImport("MSVCP140.dll", EntryPoint = "IosFill", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern sbyte IosFill(std.gd* p0);
+    internal static extern sbyte IosFill(std.ios* p0);
 
     [DllImport("MSVCP140.dll", EntryPoint = "IosRdbuf", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern std.gl* IosRdbuf(std.gd* p0);
+    internal static extern std.streambuf* IosRdbuf(std.ios* p0);
 
     [DllImport("MSVCP140.dll", EntryPoint = "IosSetState", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern void IosSetState(std.gd* p0, int p1, [MarshalAs(UnmanagedType.U1)]bool p2);
+    internal static extern void IosSetState(std.ios* p0, int p1, [MarshalAs(UnmanagedType.U1)]bool p2);
 
     [DllImport("MSVCP140.dll", EntryPoint = "OstreamFlush", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern std.gb* OstreamFlush(std.gb* p0);
+    internal static extern std.ostream* OstreamFlush(std.ostream* p0);
 
     [DllImport("MSVCP140.dll", EntryPoint = "OstreamOsfx", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern void OstreamOsfx(std.gb* p0);
+    internal static extern void OstreamOsfx(std.ostream* p0);
 
     [DllImport("MSVCP140.dll", EntryPoint = "IosTie", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern std.gb* IosTie(std.gd* p0);
+    internal static extern std.ostream* IosTie(std.ios* p0);
 
     [DllImport("MSVCP140.dll", EntryPoint = "StreambufPutChar", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern int StreambufPutChar(std.gl* p0, sbyte p1);
+    internal static extern int StreambufPutChar(std.streambuf* p0, sbyte p1);
 
     [DllImport("MSVCP140.dll", EntryPoint = "OstreamPut", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern std.gb* OstreamPut(std.gb* p0, sbyte p1);
+    internal static extern std.ostream* OstreamPut(std.ostream* p0, sbyte p1);
 
     [DllImport("MSVCP140.dll", EntryPoint = "IosWiden", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern sbyte IosWiden(std.gd* p0, sbyte p1);
+    internal static extern sbyte IosWiden(std.ios* p0, sbyte p1);
 
     [DllImport("MSVCP140.dll", EntryPoint = "StreambufPutN", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern long StreambufPutN(std.gl* p0, sbyte* p1, long p2);
+    internal static extern long StreambufPutN(std.streambuf* p0, sbyte* p1, long p2);
 
     [DllImport("Ixdalin_GPUDewarperAIO_native.dll", EntryPoint = "PtzConvertForward", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -440,12 +440,12 @@ internal unsafe partial class Module1
 
     internal static void ExceptionPtrDestroy(std.exception_ptr* ptr)
     {
-        __ExceptionPtrDestroy((void*)ptr);
+        __ExceptionPtrDestroy(ptr);
     }
 
     internal static std.exception_ptr* ExceptionPtrAssign(std.exception_ptr* ptr, std.exception_ptr* _Rhs)
     {
-        __ExceptionPtrCopy((void*)ptr, (void*)_Rhs);
+        __ExceptionPtrCopy(ptr, _Rhs);
         return ptr;
     }
 
@@ -601,12 +601,12 @@ internal unsafe partial class Module1
     /// Returns the slot itself so the caller can fill it. The current value is neither read nor
     /// released here.
     /// </summary>
-    internal static ID3D11RenderTargetView** RenderTargetViewAddressOf(bx* pointer)
+    internal static ID3D11RenderTargetView** RenderTargetViewAddressOf(RenderTargetViewPtr* pointer)
     {
         return (ID3D11RenderTargetView**)pointer;
     }
 
-    internal static ID3D11RenderTargetView* RenderTargetViewGet(bx* pointer)
+    internal static ID3D11RenderTargetView* RenderTargetViewGet(RenderTargetViewPtr* pointer)
     {
         return *(ID3D11RenderTargetView**)pointer;
     }
@@ -614,116 +614,116 @@ internal unsafe partial class Module1
     /// <summary>
     /// Clears only the first 4-byte word, which every Get helper reads as the interface pointer.
     /// </summary>
-    internal static bx* RenderTargetViewPtrConstruct(bx* pointer)
+    internal static RenderTargetViewPtr* RenderTargetViewPtrConstruct(RenderTargetViewPtr* pointer)
     {
         *(int*)pointer = 0;
         return pointer;
     }
 
-    internal static ID3D11ShaderResourceView** ShaderResourceViewAddressOf(bz* pointer)
+    internal static ID3D11ShaderResourceView** ShaderResourceViewAddressOf(ShaderResourceViewPtr* pointer)
     {
         return (ID3D11ShaderResourceView**)pointer;
     }
 
-    internal static ID3D11ShaderResourceView* ShaderResourceViewGet(bz* pointer)
+    internal static ID3D11ShaderResourceView* ShaderResourceViewGet(ShaderResourceViewPtr* pointer)
     {
         return *(ID3D11ShaderResourceView**)pointer;
     }
 
-    internal static bz* ShaderResourceViewPtrConstruct(bz* pointer)
+    internal static ShaderResourceViewPtr* ShaderResourceViewPtrConstruct(ShaderResourceViewPtr* pointer)
     {
         *(int*)pointer = 0;
         return pointer;
     }
 
-    internal static ID3D11RasterizerState* RasterizerStateGet(ca* pointer)
+    internal static ID3D11RasterizerState* RasterizerStateGet(RasterizerStatePtr* pointer)
     {
         return *(ID3D11RasterizerState**)pointer;
     }
 
-    internal static ca* RasterizerStatePtrConstruct(ca* pointer)
+    internal static RasterizerStatePtr* RasterizerStatePtrConstruct(RasterizerStatePtr* pointer)
     {
         *(int*)pointer = 0;
         return pointer;
     }
 
-    internal static ID3D11SamplerState* SamplerStateGet(cb* pointer)
+    internal static ID3D11SamplerState* SamplerStateGet(SamplerStatePtr* pointer)
     {
         return *(ID3D11SamplerState**)pointer;
     }
 
-    internal static cb* SamplerStatePtrConstruct(cb* pointer)
+    internal static SamplerStatePtr* SamplerStatePtrConstruct(SamplerStatePtr* pointer)
     {
         *(int*)pointer = 0;
         return pointer;
     }
 
-    internal static ID3D11PixelShader* PixelShaderGet(cc* pointer)
+    internal static ID3D11PixelShader* PixelShaderGet(PixelShaderPtr* pointer)
     {
         return *(ID3D11PixelShader**)pointer;
     }
 
-    internal static cc* PixelShaderPtrConstruct(cc* pointer)
+    internal static PixelShaderPtr* PixelShaderPtrConstruct(PixelShaderPtr* pointer)
     {
         *(int*)pointer = 0;
         return pointer;
     }
 
-    internal static ID3D11InputLayout* InputLayoutGet(cd* pointer)
+    internal static ID3D11InputLayout* InputLayoutGet(InputLayoutPtr* pointer)
     {
         return *(ID3D11InputLayout**)pointer;
     }
 
-    internal static cd* InputLayoutPtrConstruct(cd* pointer)
+    internal static InputLayoutPtr* InputLayoutPtrConstruct(InputLayoutPtr* pointer)
     {
         *(int*)pointer = 0;
         return pointer;
     }
 
-    internal static ID3D11VertexShader* VertexShaderGet(ce* pointer)
+    internal static ID3D11VertexShader* VertexShaderGet(VertexShaderPtr* pointer)
     {
         return *(ID3D11VertexShader**)pointer;
     }
 
-    internal static ce* VertexShaderPtrConstruct(ce* pointer)
+    internal static VertexShaderPtr* VertexShaderPtrConstruct(VertexShaderPtr* pointer)
     {
         *(int*)pointer = 0;
         return pointer;
     }
 
-    internal static ID3D11Buffer* BufferGet(cf* pointer)
+    internal static ID3D11Buffer* BufferGet(BufferPtr* pointer)
     {
         return *(ID3D11Buffer**)pointer;
     }
 
-    internal static cf* BufferPtrConstruct(cf* pointer)
+    internal static BufferPtr* BufferPtrConstruct(BufferPtr* pointer)
     {
         *(int*)pointer = 0;
         return pointer;
     }
 
-    internal static ID3D11DeviceContext* DeviceContextGet(cg* pointer)
+    internal static ID3D11DeviceContext* DeviceContextGet(DeviceContextPtr* pointer)
     {
         return *(ID3D11DeviceContext**)pointer;
     }
 
-    internal static ID3D11DeviceContext* DeviceContextArrow(cg* pointer)
+    internal static ID3D11DeviceContext* DeviceContextArrow(DeviceContextPtr* pointer)
     {
         return *(ID3D11DeviceContext**)pointer;
     }
 
-    internal static cg* DeviceContextPtrConstruct(cg* pointer)
+    internal static DeviceContextPtr* DeviceContextPtrConstruct(DeviceContextPtr* pointer)
     {
         *(int*)pointer = 0;
         return pointer;
     }
 
-    internal static ID3D11Device* DeviceGet(ch* pointer)
+    internal static ID3D11Device* DeviceGet(DevicePtr* pointer)
     {
         return *(ID3D11Device**)pointer;
     }
 
-    internal static ch* DevicePtrConstruct(ch* pointer)
+    internal static DevicePtr* DevicePtrConstruct(DevicePtr* pointer)
     {
         *(int*)pointer = 0;
         return pointer;
@@ -734,16 +734,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static int* MinInt(int* _Left, int* _Right)
     {
-        int* result;
-        if (*_Right >= *_Left)
-        {
-            result = _Left;
-        }
-        else
-        {
-            result = _Right;
-        }
-        return result;
+        return *_Right >= *_Left ? _Left : _Right;
     }
 
     internal static void* @new(uint __unnamed000, void* _Where, k.__clr_placement_new_t __unnamed002)
@@ -806,7 +797,7 @@ internal unsafe partial class Module1
     {
     }
 
-    internal static std.fs* ByteAllocatorConstruct(std.fs* allocator)
+    internal static std.ByteAllocator* ByteAllocatorConstruct(std.ByteAllocator* allocator)
     {
         return allocator;
     }
@@ -815,40 +806,31 @@ internal unsafe partial class Module1
     /// Small-buffer layout: the capacity is at offset 20. Below 16 the characters sit inline at the
     /// start; otherwise the first word points to them.
     /// </summary>
-    internal static sbyte* StringData(std.fi* str)
+    internal static sbyte* StringData(std.basic_string* str)
     {
         sbyte* data = (sbyte*)str;
-        int isLarge;
-        if (16u > *(uint*)((nint)str + 20))
-        {
-            isLarge = 0;
-        }
-        else
-        {
-            isLarge = 1;
-        }
-        if ((byte)isLarge != 0)
+        if (*(uint*)((nint)str + 20) >= 16u)
         {
             data = *(sbyte**)str;
         }
         return data;
     }
 
-    internal static std.hf* StringGetAllocator(std.fi* str)
+    internal static std.CharAllocator* StringGetAllocator(std.basic_string* str)
     {
-        return (std.hf*)str;
+        return (std.CharAllocator*)str;
     }
 
-    internal static std.hf* StringGetAllocatorConst(std.fi* str)
+    internal static std.CharAllocator* StringGetAllocatorConst(std.basic_string* str)
     {
-        return (std.hf*)str;
+        return (std.CharAllocator*)str;
     }
 
     /// <summary>
     /// Sets up an empty inline string: size 0, capacity 15 and a terminating null. A capacity of 15
     /// keeps StringData on the inline path.
     /// </summary>
-    internal static void StringTidyInit(std.fi* str)
+    internal static void StringTidyInit(std.basic_string* str)
     {
         *(int*)((nint)str + 16) = 0;
         *(int*)((nint)str + 20) = 15;
@@ -858,7 +840,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// The length excludes the terminator, so an empty string gives 0.
     /// </summary>
-    internal static std.fi* StringAssign(std.fi* str, sbyte* _Ptr)
+    internal static std.basic_string* StringAssign(std.basic_string* str, sbyte* _Ptr)
     {
         sbyte* end = _Ptr;
         if (*_Ptr != 0)
@@ -869,52 +851,34 @@ internal unsafe partial class Module1
             } while (*end != 0);
         }
         int length = (int)((nint)end - (nint)_Ptr);
-        return aew(str, _Ptr, (uint)length);
+        return StringAssignCount(str, _Ptr, (uint)length);
     }
 
-    internal static void BxtyDestroy(std.hb._Bxty* storage)
+    internal static void BxtyDestroy(std._String_val._Bxty* storage)
     {
     }
 
-    internal static sbyte* StringValData(std.hb* str)
+    internal static sbyte* StringValData(std._String_val* str)
     {
         sbyte* data = (sbyte*)str;
-        int isLarge;
-        if (16u > *(uint*)((nint)str + 20))
-        {
-            isLarge = 0;
-        }
-        else
-        {
-            isLarge = 1;
-        }
-        if ((byte)isLarge != 0)
+        if (*(uint*)((nint)str + 20) >= 16u)
         {
             data = *(sbyte**)str;
         }
         return data;
     }
 
-    internal static sbyte* StringValDataConst(std.hb* str)
+    internal static sbyte* StringValDataConst(std._String_val* str)
     {
         sbyte* data = (sbyte*)str;
-        int isLarge;
-        if (16u > *(uint*)((nint)str + 20))
-        {
-            isLarge = 0;
-        }
-        else
-        {
-            isLarge = 1;
-        }
-        if ((byte)isLarge != 0)
+        if (*(uint*)((nint)str + 20) >= 16u)
         {
             data = *(sbyte**)str;
         }
         return data;
     }
 
-    internal static std.hf* AllocatorCopyConstruct(std.hf* allocator, std.hf* _Al)
+    internal static std.CharAllocator* AllocatorCopyConstruct(std.CharAllocator* allocator, std.CharAllocator* _Al)
     {
         return allocator;
     }
@@ -937,52 +901,34 @@ internal unsafe partial class Module1
     /// </summary>
     internal static uint* MaxUInt(uint* _Left, uint* _Right)
     {
-        uint* result;
-        if (*_Left >= *_Right)
-        {
-            result = _Left;
-        }
-        else
-        {
-            result = _Right;
-        }
-        return result;
+        return *_Left >= *_Right ? _Left : _Right;
     }
 
-    internal static std.hf* GxGetAllocator(std.gx* pair)
+    internal static std.CharAllocator* StringPairGetAllocator(std.StringPair* pair)
     {
-        return (std.hf*)pair;
+        return (std.CharAllocator*)pair;
     }
 
-    internal static std.hf* GxGetAllocatorConst(std.gx* pair)
+    internal static std.CharAllocator* StringPairGetAllocatorConst(std.StringPair* pair)
     {
-        return (std.hf*)pair;
+        return (std.CharAllocator*)pair;
     }
 
-    internal static uint StringMaxSize(std.fi* str)
+    internal static uint StringMaxSize(std.basic_string* str)
     {
         return 2147483647u;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool StringIsLarge(std.hb* str)
+    internal static bool StringIsLarge(std._String_val* str)
     {
-        int isLarge;
-        if (16u > *(uint*)((nint)str + 20))
-        {
-            isLarge = 0;
-        }
-        else
-        {
-            isLarge = 1;
-        }
-        return (byte)isLarge != 0;
+        return *(uint*)((nint)str + 20) >= 16u;
     }
 
     /// <summary>
     /// Same size rule as AllocateDefault.
     /// </summary>
-    internal static sbyte* AllocateChars(std.hf* allocator, uint _Count)
+    internal static sbyte* AllocateChars(std.CharAllocator* allocator, uint _Count)
     {
         void* block;
         if (_Count >= 4096u)
@@ -1007,15 +953,15 @@ internal unsafe partial class Module1
 
     internal static sbyte* CharMove(sbyte* _First1, sbyte* _First2, uint _Count)
     {
-        return (sbyte*)memmove((void*)_First1, (void*)_First2, _Count);
+        return (sbyte*)memmove(_First1, _First2, _Count);
     }
 
-    internal static std.fs* PairGetFirst(std.hn* pair)
+    internal static std.ByteAllocator* PairGetFirst(std.ByteVectorPair* pair)
     {
-        return (std.fs*)pair;
+        return (std.ByteAllocator*)pair;
     }
 
-    internal static uint CharAllocatorMaxSize(std.hf* allocator)
+    internal static uint CharAllocatorMaxSize(std.CharAllocator* allocator)
     {
         return uint.MaxValue;
     }
@@ -1030,19 +976,10 @@ internal unsafe partial class Module1
     /// </summary>
     internal static uint* MinUInt(uint* _Left, uint* _Right)
     {
-        uint* result;
-        if (*_Right >= *_Left)
-        {
-            result = _Left;
-        }
-        else
-        {
-            result = _Right;
-        }
-        return result;
+        return *_Right >= *_Left ? _Left : _Right;
     }
 
-    internal static std.hf* ForwardCharAllocator(std.hf* _Arg)
+    internal static std.CharAllocator* ForwardCharAllocator(std.CharAllocator* _Arg)
     {
         return _Arg;
     }
@@ -1061,16 +998,16 @@ internal unsafe partial class Module1
         return _Ptr;
     }
 
-    internal static void DestroyByteRange(byte* _First, byte* _Last, std.fs* _Al)
+    internal static void DestroyByteRange(byte* _First, byte* _Last, std.ByteAllocator* _Al)
     {
     }
 
-    internal static std.hb* StringValAddressOf(std.hb* _Val)
+    internal static std._String_val* StringValAddressOf(std._String_val* _Val)
     {
         return _Val;
     }
 
-    internal static std.hb* StringValAddressOfConst(std.hb* _Val)
+    internal static std._String_val* StringValAddressOfConst(std._String_val* _Val)
     {
         return _Val;
     }
@@ -1097,19 +1034,19 @@ internal unsafe partial class Module1
         return null;
     }
 
-    internal static std.hf* CharAllocatorSelf(std.hf* allocator)
+    internal static std.CharAllocator* CharAllocatorSelf(std.CharAllocator* allocator)
     {
         return allocator;
     }
 
-    internal static std.hb._Bxty* BxtyConstruct(std.hb._Bxty* storage)
+    internal static std._String_val._Bxty* BxtyConstruct(std._String_val._Bxty* storage)
     {
         return storage;
     }
 
-    internal static std.hn* CompressedPairConstruct(std.hn* pair, std._One_then_variadic_args_t __unnamed000, std.fs* _Val1)
+    internal static std.ByteVectorPair* CompressedPairConstruct(std.ByteVectorPair* pair, std._One_then_variadic_args_t __unnamed000, std.ByteAllocator* _Val1)
     {
-        ConstructPairValue((std.ii*)pair);
+        ConstructPairValue((std.ByteVectorVal*)pair);
         return pair;
     }
 
@@ -1117,7 +1054,7 @@ internal unsafe partial class Module1
     {
     }
 
-    internal static std.hf* ForwardCharAllocatorConst(std.hf* _Arg)
+    internal static std.CharAllocator* ForwardCharAllocatorConst(std.CharAllocator* _Arg)
     {
         return _Arg;
     }
@@ -1139,7 +1076,7 @@ internal unsafe partial class Module1
         // detects that case.
         if (blockSize <= _Bytes)
         {
-            adi();
+            ThrowBadArrayNewLength();
         }
         void* container = @new(blockSize);
         if (container != null)
@@ -1155,16 +1092,16 @@ internal unsafe partial class Module1
         return null;
     }
 
-    internal static void HolderRelease(std.ih* holder)
+    internal static void HolderRelease(std.HeldObjectPtr* holder)
     {
-        std.fr* held = *(std.fr**)holder;
+        std.HeldObject* held = *(std.HeldObject**)holder;
         if (held != null)
         {
             DeleteHeldObject(held);
         }
     }
 
-    internal static uint ByteAllocatorMaxSize(std.fs* allocator)
+    internal static uint ByteAllocatorMaxSize(std.ByteAllocator* allocator)
     {
         return uint.MaxValue;
     }
@@ -1172,7 +1109,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// Same size rule as AllocateDefault.
     /// </summary>
-    internal static byte* AllocateBytesFor(std.fs* allocator, uint _Count)
+    internal static byte* AllocateBytesFor(std.ByteAllocator* allocator, uint _Count)
     {
         void* block;
         if (_Count >= 4096u)
@@ -1190,12 +1127,12 @@ internal unsafe partial class Module1
         return (byte*)block;
     }
 
-    internal static std.fs* PairGetFirstConst(std.hn* pair)
+    internal static std.ByteAllocator* PairGetFirstConst(std.ByteVectorPair* pair)
     {
-        return (std.fs*)pair;
+        return (std.ByteAllocator*)pair;
     }
 
-    internal static std.fs* ForwardByteAllocator(std.fs* _Arg)
+    internal static std.ByteAllocator* ForwardByteAllocator(std.ByteAllocator* _Arg)
     {
         return _Arg;
     }
@@ -1209,10 +1146,10 @@ internal unsafe partial class Module1
     /// memmove tolerates overlapping ranges. The result points one past the last byte copied, and
     /// an empty range returns _Dest.
     /// </summary>
-    internal static byte* UninitializedMove(byte* _First, byte* _Last, byte* _Dest, std.fs* _Al)
+    internal static byte* UninitializedMove(byte* _First, byte* _Last, byte* _Dest, std.ByteAllocator* _Al)
     {
         int count = (int)((nint)_Last - (nint)_First);
-        memmove((void*)_Dest, (void*)_First, (uint)count);
+        memmove(_Dest, _First, (uint)count);
         return _Dest + count;
     }
 
@@ -1232,7 +1169,7 @@ internal unsafe partial class Module1
     internal static byte* CopyBytes(byte* _First, byte* _Last, byte* _Dest)
     {
         uint count = (uint)(int)((nint)_Last - (nint)_First);
-        memmove((void*)_Dest, (void*)_First, count);
+        memmove(_Dest, _First, count);
         return _Dest + (int)count;
     }
 
@@ -1246,7 +1183,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static void InitializePi()
     {
-        si = acos(0f) * 2f;
+        Pi = acos(0f) * 2f;
     }
 
     internal static void* @new(uint __unnamed000, void* _Where, af.__clr_placement_new_t __unnamed002)
@@ -1278,11 +1215,11 @@ internal unsafe partial class Module1
     {
     }
 
-    internal static void GxDestroy(std.gx* pair)
+    internal static void StringPairDestroy(std.StringPair* pair)
     {
     }
 
-    internal static void StringValDestroy(std.hb* str)
+    internal static void StringValDestroy(std._String_val* str)
     {
     }
 
@@ -1306,7 +1243,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static void InitializePiConstant()
     {
-        tm = (float)System.Math.Acos(0d) * 2f;
+        PiConstant = (float)System.Math.Acos(0d) * 2f;
     }
 
     internal static ixdalin.security.dewarping.PtzConverter* PtzConverterCopy(ixdalin.security.dewarping.PtzConverter* converter, ixdalin.security.dewarping.PtzConverter* other)
@@ -1415,7 +1352,7 @@ internal unsafe partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool SentryIsOk(std.gb.sentry* sentry)
+    internal static bool SentryIsOk(std.ostream.sentry* sentry)
     {
         return *(byte*)((nint)sentry + 4) != 0;
     }
@@ -1428,7 +1365,7 @@ internal unsafe partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool IntEquals(int* _Left, int* _Right)
     {
-        return (byte)(*_Left == *_Right ? 1 : 0) != 0;
+        return *_Left == *_Right;
     }
 
     internal static void* @new(uint __unnamed000, void* _Where, l.__clr_placement_new_t __unnamed002)
@@ -1459,7 +1396,7 @@ internal unsafe partial class Module1
 
     internal static int FileRead(void* user, sbyte* data, int size)
     {
-        return (int)fread((void*)data, 1u, (uint)size, (_iobuf*)user);
+        return (int)fread(data, 1u, (uint)size, (_iobuf*)user);
     }
 
     internal static void FileSkip(void* user, int n)
@@ -1484,7 +1421,7 @@ internal unsafe partial class Module1
 
     internal static sbyte* stbi_failure_reason()
     {
-        return xy;
+        return stbi__g_failure_reason;
     }
 
     /// <summary>
@@ -1492,7 +1429,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static int SetFailureReason(sbyte* str)
     {
-        xy = str;
+        stbi__g_failure_reason = str;
         return 0;
     }
 
@@ -1508,7 +1445,7 @@ internal unsafe partial class Module1
 
     internal static void stbi_set_flip_vertically_on_load(int flag_true_if_should_flip)
     {
-        ya = flag_true_if_should_flip;
+        stbi__vertically_flip_on_load = flag_true_if_should_flip;
     }
 
     /// <summary>
@@ -1519,8 +1456,8 @@ internal unsafe partial class Module1
     /// </summary>
     internal static byte* LoadAndFlip(stbi__context* s, int* x, int* y, int* comp, int req_comp)
     {
-        byte* image = aiw(s, x, y, comp, req_comp);
-        if (ya != 0 && image != null)
+        byte* image = LoadMain(s, x, y, comp, req_comp);
+        if (stbi__vertically_flip_on_load != 0 && image != null)
         {
             int width = *x;
             int height = *y;
@@ -1554,7 +1491,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static void FlipFloatImage(float* result, int* x, int* y, int* comp, int req_comp)
     {
-        if (ya != 0 && result != null)
+        if (stbi__vertically_flip_on_load != 0 && result != null)
         {
             int width = *x;
             int height = *y;
@@ -1584,12 +1521,12 @@ internal unsafe partial class Module1
 
     internal static void stbi_ldr_to_hdr_gamma(float gamma)
     {
-        xx = gamma;
+        stbi__l2h_gamma = gamma;
     }
 
     internal static void stbi_ldr_to_hdr_scale(float scale)
     {
-        xs = scale;
+        stbi__l2h_scale = scale;
     }
 
     /// <summary>
@@ -1597,12 +1534,12 @@ internal unsafe partial class Module1
     /// </summary>
     internal static void stbi_hdr_to_ldr_gamma(float gamma)
     {
-        yf = (float)(1d / gamma);
+        stbi__h2l_gamma_i = (float)(1d / gamma);
     }
 
     internal static void stbi_hdr_to_ldr_scale(float scale)
     {
-        yh = (float)(1d / scale);
+        stbi__h2l_scale_i = (float)(1d / scale);
     }
 
     /// <summary>
@@ -1610,8 +1547,8 @@ internal unsafe partial class Module1
     /// </summary>
     internal static uint ReadUInt32BigEndian(stbi__context* s)
     {
-        uint high = (uint)ajg(s);
-        return (uint)ajg(s) + high * 65536u;
+        uint high = (uint)ReadUInt16BigEndian(s);
+        return (uint)ReadUInt16BigEndian(s) + high * 65536u;
     }
 
     /// <summary>
@@ -1619,8 +1556,8 @@ internal unsafe partial class Module1
     /// </summary>
     internal static uint ReadUInt32LittleEndian(stbi__context* s)
     {
-        uint low = (uint)aji(s);
-        return (uint)(aji(s) * 65536) + low;
+        uint low = (uint)ReadUInt16LittleEndian(s);
+        return (uint)(ReadUInt16LittleEndian(s) * 65536) + low;
     }
 
     /// <summary>
@@ -1682,7 +1619,7 @@ internal unsafe partial class Module1
     {
         if (*(int*)((nint)j + 18112) < 1)
         {
-            ajq(j);
+            JpegGrowBufferUnsafe(j);
         }
         uint codeBuffer = *(uint*)((nint)j + 18108);
         *(int*)((nint)j + 18108) = (int)codeBuffer << 1;
@@ -1721,16 +1658,7 @@ internal unsafe partial class Module1
         // An interval of 0 means no restarts. int.MaxValue then keeps the countdown from reaching
         // zero in practice.
         int restartInterval = *(int*)((nint)j + 18168);
-        int todo;
-        if (restartInterval == 0)
-        {
-            todo = int.MaxValue;
-        }
-        else
-        {
-            todo = restartInterval;
-        }
-        *(int*)((nint)j + 18172) = todo;
+        *(int*)((nint)j + 18172) = restartInterval == 0 ? int.MaxValue : restartInterval;
         *(int*)((nint)j + 18144) = 0;
     }
 
@@ -1870,16 +1798,16 @@ internal unsafe partial class Module1
 
     internal static void JpegSetup(stbi__jpeg* j)
     {
-        *(int*)((nint)j + 18176) = yj;
-        *(int*)((nint)j + 18180) = yp;
-        *(int*)((nint)j + 18184) = yn;
+        *(int*)((nint)j + 18176) = IdctBlockKernel;
+        *(int*)((nint)j + 18180) = YCbCrToRgbKernel;
+        *(int*)((nint)j + 18184) = ResampleRowHV2Kernel;
         // This is the same bit 26 that HasSse2 reads. When it is set, all three function slots are
         // replaced.
         if ((GetCpuIdFeatures() & 67108864) != 0)
         {
-            *(int*)((nint)j + 18176) = yq;
-            *(int*)((nint)j + 18180) = yr;
-            *(int*)((nint)j + 18184) = ys;
+            *(int*)((nint)j + 18176) = IdctSimdKernel;
+            *(int*)((nint)j + 18180) = YCbCrToRgbSimdKernel;
+            *(int*)((nint)j + 18184) = ResampleRowHV2SimdKernel;
         }
     }
 
@@ -1909,7 +1837,7 @@ internal unsafe partial class Module1
     {
         if (*(int*)((nint)z + 8) < n)
         {
-            ala(z);
+            ZlibFillBits(z);
         }
         uint codeBuffer = *(uint*)((nint)z + 12);
         // Bits come out least significant first. Example: with n = 3 and the buffer ending in
@@ -1955,7 +1883,7 @@ internal unsafe partial class Module1
         // code.
         if (*(int*)((nint)buffer + 8) < 16)
         {
-            ala(buffer);
+            ZlibFillBits(buffer);
         }
         int codeBuffer = *(int*)((nint)buffer + 12);
         // A fast entry packs the code length above bit 9 and the symbol in the low 9 bits. Zero
@@ -1977,7 +1905,7 @@ internal unsafe partial class Module1
         *(sbyte**)((nint)buffer + 16) = obuf;
         *(sbyte**)((nint)buffer + 24) = obuf + olen;
         *(int*)((nint)buffer + 28) = exp;
-        return alk(buffer, parse_header);
+        return ZlibParse(buffer, parse_header);
     }
 
     internal static sbyte* stbi_zlib_decode_malloc(sbyte* buffer, int len, int* outlen)
@@ -1999,16 +1927,7 @@ internal unsafe partial class Module1
         {
             return a;
         }
-        int result;
-        if (distanceB > distanceC)
-        {
-            result = c;
-        }
-        else
-        {
-            result = b;
-        }
-        return result;
+        return distanceB > distanceC ? c : b;
     }
 
     /// <summary>
@@ -2046,12 +1965,12 @@ internal unsafe partial class Module1
 
     internal static void stbi_set_unpremultiply_on_load(int flag_true_if_should_unpremultiply)
     {
-        yi = flag_true_if_should_unpremultiply;
+        stbi__unpremultiply_on_load = flag_true_if_should_unpremultiply;
     }
 
     internal static void stbi_convert_iphone_png_to_rgb(int flag_true_if_should_convert)
     {
-        xw = flag_true_if_should_convert;
+        stbi__de_iphone_flag = flag_true_if_should_convert;
     }
 
     internal static void PngDeIphone(stbi__png* z)
@@ -2071,7 +1990,7 @@ internal unsafe partial class Module1
                 pixel += 3;
             }
         }
-        else if (yi != 0)
+        else if (stbi__unpremultiply_on_load != 0)
         {
             for (uint index = 0; index < pixelCount; index++)
             {
@@ -2113,7 +2032,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static int PngTest(stbi__context* s)
     {
-        int result = aln(s);
+        int result = PngCheckHeader(s);
         *(byte**)((nint)s + 168) = *(byte**)((nint)s + 176);
         *(byte**)((nint)s + 172) = *(byte**)((nint)s + 180);
         return result;
@@ -2121,7 +2040,7 @@ internal unsafe partial class Module1
 
     internal static int BmpTest(stbi__context* s)
     {
-        int result = ama(s);
+        int result = BmpTestRaw(s);
         *(byte**)((nint)s + 168) = *(byte**)((nint)s + 176);
         *(byte**)((nint)s + 172) = *(byte**)((nint)s + 180);
         return result;
@@ -2207,8 +2126,8 @@ internal unsafe partial class Module1
 
     internal static int PsdTest(stbi__context* s)
     {
-        uint high = (uint)ajg(s);
-        bool isPsd = ajg(s) + (int)(high * 65536u) == 943870035;
+        uint high = (uint)ReadUInt16BigEndian(s);
+        bool isPsd = ReadUInt16BigEndian(s) + (int)(high * 65536u) == 943870035;
         *(byte**)((nint)s + 168) = *(byte**)((nint)s + 176);
         *(byte**)((nint)s + 172) = *(byte**)((nint)s + 180);
         return isPsd ? 1 : 0;
@@ -2236,7 +2155,7 @@ internal unsafe partial class Module1
 
     internal static int PicTest(stbi__context* s)
     {
-        int result = amm(s);
+        int result = PicTestCore(s);
         *(byte**)((nint)s + 168) = *(byte**)((nint)s + 176);
         *(byte**)((nint)s + 172) = *(byte**)((nint)s + 180);
         return result;
@@ -2244,7 +2163,7 @@ internal unsafe partial class Module1
 
     internal static int GifTest(stbi__context* s)
     {
-        int result = ams(s);
+        int result = GifTestRaw(s);
         *(byte**)((nint)s + 168) = *(byte**)((nint)s + 176);
         *(byte**)((nint)s + 172) = *(byte**)((nint)s + 180);
         return result;
@@ -2325,7 +2244,7 @@ internal unsafe partial class Module1
 
     internal static int HdrTest(stbi__context* s)
     {
-        int result = ane(s);
+        int result = HdrTestCore(s);
         *(byte**)((nint)s + 168) = *(byte**)((nint)s + 176);
         *(byte**)((nint)s + 172) = *(byte**)((nint)s + 180);
         return result;
@@ -2394,34 +2313,34 @@ internal unsafe partial class Module1
     /// </summary>
     internal static int PsdInfo(stbi__context* s, int* x, int* y, int* comp)
     {
-        uint signatureHigh = (uint)ajg(s);
-        if (ajg(s) + (int)(signatureHigh * 65536u) != 943870035)
+        uint signatureHigh = (uint)ReadUInt16BigEndian(s);
+        if (ReadUInt16BigEndian(s) + (int)(signatureHigh * 65536u) != 943870035)
         {
             Rewind(s);
             return 0;
         }
-        if (ajg(s) != 1)
+        if (ReadUInt16BigEndian(s) != 1)
         {
             Rewind(s);
             return 0;
         }
-        aje(s, 6);
-        if ((uint)ajg(s) > 16u)
+        Skip(s, 6);
+        if ((uint)ReadUInt16BigEndian(s) > 16u)
         {
             Rewind(s);
             return 0;
         }
         // Height is read before width, each as two 16-bit halves with the high half first.
-        uint heightHigh = (uint)ajg(s);
-        *y = ajg(s) + (int)heightHigh * 65536;
-        uint widthHigh = (uint)ajg(s);
-        *x = ajg(s) + (int)widthHigh * 65536;
-        if (ajg(s) != 8)
+        uint heightHigh = (uint)ReadUInt16BigEndian(s);
+        *y = ReadUInt16BigEndian(s) + (int)heightHigh * 65536;
+        uint widthHigh = (uint)ReadUInt16BigEndian(s);
+        *x = ReadUInt16BigEndian(s) + (int)widthHigh * 65536;
+        if (ReadUInt16BigEndian(s) != 8)
         {
             Rewind(s);
             return 0;
         }
-        if (ajg(s) != 3)
+        if (ReadUInt16BigEndian(s) != 3)
         {
             Rewind(s);
             return 0;
@@ -2437,7 +2356,6 @@ internal unsafe partial class Module1
     /// </summary>
     internal static int PnmIsSpace(sbyte c)
     {
-        int result;
         switch (c)
         {
             case 32:
@@ -2446,29 +2364,17 @@ internal unsafe partial class Module1
             case 11:
             case 12:
             case 13:
-                result = 1;
-                break;
+                return 1;
             default:
-                result = 0;
-                break;
+                return 0;
         }
-        return result;
     }
 
     internal static int PnmIsDigit(sbyte c)
     {
-        int result;
         // Adding 208 in a byte is the same as subtracting 48, so '0'..'9' map to 0..9 and
         // everything else lands above 9. Example: '7' (55) becomes 7.
-        if ((byte)(c + 208) > 9u)
-        {
-            result = 0;
-        }
-        else
-        {
-            result = 1;
-        }
-        return result;
+        return (byte)(c + 208) > 9u ? 0 : 1;
     }
 
     /// <summary>
@@ -2483,27 +2389,27 @@ internal unsafe partial class Module1
         {
             free(extra);
         }
-        free((void*)imgData);
+        free(imgData);
     }
 
     internal static void ThrowNestedModuleLoadException(System.Exception innerException, System.Exception nestedException)
     {
-        throw new e.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+        throw new CrtImplementationDetails.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
     }
 
     internal static void ThrowModuleLoadException(string errorMessage)
     {
-        throw new e.ModuleLoadException(errorMessage);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage);
     }
 
     internal static void ThrowModuleLoadException(string errorMessage, System.Exception innerException)
     {
-        throw new e.ModuleLoadException(errorMessage, innerException);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage, innerException);
     }
 
     internal static void RegisterModuleUninitializer(System.EventHandler handler)
     {
-        e.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+        CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
     }
 
     [System.Security.SecuritySafeCritical]
@@ -2518,24 +2424,15 @@ internal unsafe partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool __scrt_is_safe_for_managed_code()
     {
-        int safe;
         // DllMain reason codes 0 and 1 are process detach and attach. Only later reasons count as
         // safe for managed code here.
-        if (__scrt_native_dllmain_reason > 1u)
-        {
-            safe = 1;
-        }
-        else
-        {
-            safe = 0;
-        }
-        return safe != 0;
+        return __scrt_native_dllmain_reason > 1u;
     }
 
     [System.Security.SecuritySafeCritical]
     internal static int NoOpCallback(void* cookie)
     {
-        System.GC.KeepAlive((object)int.MaxValue);
+        System.GC.KeepAlive(int.MaxValue);
         return 0;
     }
 
@@ -2543,24 +2440,15 @@ internal unsafe partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool NeedsInitialization()
     {
-        int needed;
         // && binds tighter than ||, so the native startup-state check applies only to the second
         // clause.
-        if (aod() && !za || aoe() && !zh && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized)
-        {
-            needed = 1;
-        }
-        else
-        {
-            needed = 0;
-        }
-        return (byte)needed != 0;
+        return HasPerProcess() && !InitializedPerProcess || HasNative() && !InitializedNative && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool NeedsUninitialization()
     {
-        return yy;
+        return DefaultDomainEntered;
     }
 
     internal static void ResetCurrentDomainInitialized()
@@ -2580,36 +2468,36 @@ internal unsafe partial class Module1
 
     internal static void ResetPerAppDomainProgress()
     {
-        PerAppDomainProgress = e.Progress.NotStarted;
+        PerAppDomainProgress = CrtImplementationDetails.Progress.NotStarted;
     }
 
     internal static void ResetPerProcessProgress()
     {
-        PerProcessProgress = e.Progress.NotStarted;
+        PerProcessProgress = CrtImplementationDetails.Progress.NotStarted;
     }
 
     internal static void ResetVtablesProgress()
     {
-        VtablesProgress = e.Progress.NotStarted;
+        VtablesProgress = CrtImplementationDetails.Progress.NotStarted;
     }
 
     internal static void ResetNativeProgress()
     {
-        NativeProgress = e.Progress.NotStarted;
+        NativeProgress = CrtImplementationDetails.Progress.NotStarted;
     }
 
     [System.Security.SecuritySafeCritical]
-    internal static void InitializeDefaultAppDomain(e.LanguageSupport* support)
+    internal static void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* support)
     {
-        GcRootSet((nj*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-        aoh();
+        GcRootSet((GcRoot*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        InitializeDefaultAppDomainCore();
     }
 
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static void InitializeUninitializer(e.LanguageSupport* support)
+    internal static void InitializeUninitializer(CrtImplementationDetails.LanguageSupport* support)
     {
-        GcRootSet((nj*)support, "The C++ module failed to load during registration for the unload events.\n");
+        GcRootSet((GcRoot*)support, "The C++ module failed to load during registration for the unload events.\n");
         RegisterModuleUninitializer(new System.EventHandler(DomainUnload));
     }
 
@@ -2625,14 +2513,14 @@ internal unsafe partial class Module1
         // Exit callbacks run first. Then the flags are cleared, _cexit runs only when its flag was
         // set, and the native state goes back to uninitialized so a later load starts over.
         _exit_callback();
-        za = false;
-        if (ze)
+        InitializedPerProcess = false;
+        if (InitializedNativeFromCCTOR)
         {
             _cexit();
             __scrt_current_native_startup_state = __scrt_native_startup_state.uninitialized;
-            ze = false;
+            InitializedNativeFromCCTOR = false;
         }
-        zh = false;
+        InitializedNative = false;
         return 0;
     }
 
@@ -2647,11 +2535,11 @@ internal unsafe partial class Module1
         {
             // The decrement happens before Cleanup, so exactly one caller sees zero and makes the
             // final call.
-            bool lastDomain = System.Threading.Interlocked.Decrement(ref zb) == 0;
+            bool lastDomain = System.Threading.Interlocked.Decrement(ref DomainCount) == 0;
             Cleanup();
             if (lastDomain)
             {
-                aoy();
+                UninitializeInDefaultDomain();
             }
         }
     }
@@ -2659,17 +2547,17 @@ internal unsafe partial class Module1
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
     [System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
-    internal static void LanguageSupportCleanup(e.LanguageSupport* support, System.Exception innerException)
+    internal static void LanguageSupportCleanup(CrtImplementationDetails.LanguageSupport* support, System.Exception innerException)
     {
         // An exception raised during cleanup is rethrown as a nested load exception that carries
         // the original, so the first failure is kept.
         try
         {
-            bool lastDomain = System.Threading.Interlocked.Decrement(ref zb) == 0;
+            bool lastDomain = System.Threading.Interlocked.Decrement(ref DomainCount) == 0;
             Cleanup();
             if (lastDomain)
             {
-                aoy();
+                UninitializeInDefaultDomain();
             }
         }
         catch (System.Exception nestedException)
@@ -2683,22 +2571,22 @@ internal unsafe partial class Module1
     }
 
     [System.Security.SecurityCritical]
-    internal static e.LanguageSupport* LanguageSupportConstruct(e.LanguageSupport* support)
+    internal static CrtImplementationDetails.LanguageSupport* LanguageSupportConstruct(CrtImplementationDetails.LanguageSupport* support)
     {
-        GcRootAlloc((nj*)support);
+        GcRootAlloc((GcRoot*)support);
         return support;
     }
 
     [System.Security.SecurityCritical]
-    internal static void LanguageSupportDestroy(e.LanguageSupport* support)
+    internal static void LanguageSupportDestroy(CrtImplementationDetails.LanguageSupport* support)
     {
-        GcRootFree((nj*)support);
+        GcRootFree((GcRoot*)support);
     }
 
     [System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static void LanguageSupportInitialize(e.LanguageSupport* support)
+    internal static void LanguageSupportInitialize(CrtImplementationDetails.LanguageSupport* support)
     {
         bool domainCounted = false;
         RuntimeHelpers.PrepareConstrainedRegions();
@@ -2706,7 +2594,7 @@ internal unsafe partial class Module1
         {
             // Each phase stores its own message in the root before it runs. On failure the message
             // stored last is the one thrown, so it names the phase that failed.
-            GcRootSet((nj*)support, "The C++ module failed to load.\n");
+            GcRootSet((GcRoot*)support, "The C++ module failed to load.\n");
             RuntimeHelpers.PrepareConstrainedRegions();
             try
             {
@@ -2716,10 +2604,10 @@ internal unsafe partial class Module1
                 // The increment runs in the finally block of a constrained region, so nothing can
                 // cut in between the increment and setting domainCounted. The catch blocks depend
                 // on that flag to undo only a count that was actually taken.
-                System.Threading.Interlocked.Increment(ref zb);
+                System.Threading.Interlocked.Increment(ref DomainCount);
                 domainCounted = true;
             }
-            aov(support);
+            LanguageSupportInitializeCore(support);
         }
         catch (System.Exception exception)
         {
@@ -2728,7 +2616,7 @@ internal unsafe partial class Module1
             {
                 LanguageSupportCleanup(support, exception);
             }
-            ThrowModuleLoadException(GcRootGetString((nj*)support), exception);
+            ThrowModuleLoadException(GcRootGetString((GcRoot*)support), exception);
         }
         catch
         {
@@ -2736,12 +2624,12 @@ internal unsafe partial class Module1
             {
                 LanguageSupportCleanup(support, null);
             }
-            ThrowModuleLoadException(GcRootGetString((nj*)support), (System.Exception)null);
+            ThrowModuleLoadException(GcRootGetString((GcRoot*)support), null);
         }
     }
 
     [System.Security.SecuritySafeCritical]
-    internal static string GcRootGetString(nj* root)
+    internal static string GcRootGetString(GcRoot* root)
     {
         // The root's first word holds a GCHandle. A target that is not a string throws
         // InvalidCastException.
@@ -2752,17 +2640,17 @@ internal unsafe partial class Module1
 
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static nj* GcRootSet(nj* root, string t)
+    internal static GcRoot* GcRootSet(GcRoot* root, string t)
     {
         System.IntPtr pointer = new System.IntPtr(*(void**)root);
         GCHandle handle = (GCHandle)pointer;
-        handle.Target = (object)t;
+        handle.Target = t;
         return root;
     }
 
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static void GcRootFree(nj* root)
+    internal static void GcRootFree(GcRoot* root)
     {
         System.IntPtr pointer = new System.IntPtr(*(void**)root);
         GCHandle handle = (GCHandle)pointer;
@@ -2773,10 +2661,10 @@ internal unsafe partial class Module1
 
     [System.Security.SecuritySafeCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static nj* GcRootAlloc(nj* root)
+    internal static GcRoot* GcRootAlloc(GcRoot* root)
     {
         // The target stays null until GcRootSet stores a message.
-        System.IntPtr handle = (System.IntPtr)GCHandle.Alloc((object)null);
+        System.IntPtr handle = (System.IntPtr)GCHandle.Alloc(null);
         *(void**)root = handle.ToPointer();
         return root;
     }
@@ -2814,7 +2702,7 @@ internal unsafe partial class Module1
         if (LockHandle != null)
         {
             System.IntPtr pointer = new System.IntPtr(LockHandle);
-            return (System.ValueType)GCHandle.FromIntPtr(pointer);
+            return GCHandle.FromIntPtr(pointer);
         }
         return null;
     }
@@ -2824,7 +2712,7 @@ internal unsafe partial class Module1
     internal static void SetLockObject(object value)
     {
         LockHandle = null;
-        apl(value);
+        StoreLockObject(value);
     }
 
     [System.Diagnostics.DebuggerStepThrough]
@@ -2832,16 +2720,7 @@ internal unsafe partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool IsLockInitialized()
     {
-        int initialized;
-        if (apm() == null)
-        {
-            initialized = 0;
-        }
-        else
-        {
-            initialized = 1;
-        }
-        return (byte)initialized != 0;
+        return GetLockObject() != null;
     }
 
     [System.Security.SecurityCritical]
@@ -2865,7 +2744,7 @@ internal unsafe partial class Module1
         // Only the release that brings the count back to zero makes the call below.
         if (LockCount == 0)
         {
-            apn();
+            LockDestruct();
         }
     }
 
@@ -2873,14 +2752,14 @@ internal unsafe partial class Module1
     [System.Security.SecurityCritical]
     internal static void LockEnter()
     {
-        System.Threading.Monitor.Enter(apm());
+        System.Threading.Monitor.Enter(GetLockObject());
     }
 
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
     internal static void LockExit()
     {
-        System.Threading.Monitor.Exit(apm());
+        System.Threading.Monitor.Exit(GetLockObject());
     }
 
     [System.Diagnostics.DebuggerStepThrough]
@@ -2963,7 +2842,7 @@ internal unsafe partial class Module1
                             // time: 32 entries become 64, and 600 become 1112.
                             uint listBytes = *__pexit_list_size * 4u;
                             uint growBytes = listBytes < 2048u ? listBytes : 2048u;
-                            System.IntPtr grown = Marshal.ReAllocHGlobal(new System.IntPtr((void*)begin), new System.IntPtr((int)(listBytes + growBytes)));
+                            System.IntPtr grown = Marshal.ReAllocHGlobal(new System.IntPtr(begin), new System.IntPtr((int)(listBytes + growBytes)));
                             end = (delegate*<void>*)((nint)grown.ToPointer() + usedBytes);
                             begin = (delegate*<void>*)grown.ToPointer();
                             uint listSize = *__pexit_list_size;
@@ -2972,7 +2851,7 @@ internal unsafe partial class Module1
                         }
                         catch (System.OutOfMemoryException)
                         {
-                            System.IntPtr grown = Marshal.ReAllocHGlobal(new System.IntPtr((void*)begin), new System.IntPtr((int)(*__pexit_list_size * 4u + 8u)));
+                            System.IntPtr grown = Marshal.ReAllocHGlobal(new System.IntPtr(begin), new System.IntPtr((int)(*__pexit_list_size * 4u + 8u)));
                             end = (delegate*<void>*)((nint)grown.ToPointer() - (nint)begin + (nint)end);
                             begin = (delegate*<void>*)grown.ToPointer();
                             *__pexit_list_size = *__pexit_list_size + 2u;
@@ -2981,8 +2860,8 @@ internal unsafe partial class Module1
                     *end = func;
                     end = (delegate*<void>*)((nint)end + 4);
                     registered = func;
-                    *__ponexitbegin_e = (delegate*<void>*)EncodePointer((void*)begin);
-                    *__ponexitend_e = (delegate*<void>*)EncodePointer((void*)end);
+                    *__ponexitbegin_e = (delegate*<void>*)EncodePointer(begin);
+                    *__ponexitend_e = (delegate*<void>*)EncodePointer(end);
                 }
                 catch (System.OutOfMemoryException)
                 {
@@ -3012,9 +2891,9 @@ internal unsafe partial class Module1
             // 128 bytes hold 32 four-byte entries. Begin and end start equal, which marks an empty
             // list.
             System.IntPtr block = Marshal.AllocHGlobal(128);
-            zr = (delegate*<void>*)EncodePointer(block.ToPointer());
-            zv = zr;
-            zs = 32u;
+            __onexitbegin_m = (delegate*<void>*)EncodePointer(block.ToPointer());
+            __onexitend_m = __onexitbegin_m;
+            __exit_list_size = 32u;
             result = 1;
         }
         return result;
@@ -3037,7 +2916,7 @@ internal unsafe partial class Module1
     [System.Diagnostics.DebuggerStepThrough]
     internal static System.ModuleHandle ThisModuleHandle()
     {
-        return typeof(e.ThisModule).Module.ModuleHandle;
+        return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
     }
 
     [System.Security.SecurityCritical]

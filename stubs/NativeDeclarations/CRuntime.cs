@@ -31,35 +31,35 @@ namespace std
 
     internal struct _One_then_variadic_args_t { }
 
-    internal struct fi { }
+    internal struct basic_string { }
 
-    internal struct fr { }
+    internal struct HeldObject { }
 
-    internal struct fs { }
+    internal struct ByteAllocator { }
 
-    internal struct gb
+    internal struct ostream
     {
         internal struct sentry { }
     }
 
-    internal struct gd { }
+    internal struct ios { }
 
-    internal struct gl { }
+    internal struct streambuf { }
 
-    internal struct gx { }
+    internal struct StringPair { }
 
-    internal struct hb
+    internal struct _String_val
     {
         internal struct _Bxty { }
     }
 
-    internal struct hf { }
+    internal struct CharAllocator { }
 
-    internal struct hn { }
+    internal struct ByteVectorPair { }
 
-    internal struct ih { }
+    internal struct HeldObjectPtr { }
 
-    internal struct ii { }
+    internal struct ByteVectorVal { }
 }
 
 /// <summary>The C runtime startup's native initialization state.</summary>

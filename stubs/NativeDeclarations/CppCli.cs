@@ -1,8 +1,9 @@
 // Stand-in: declarations of outside code for module1.cs - the C++/CLI runtime's (msvcmrt) types it uses:
-// its implementation-details namespace (e), the placement-new tags, and gcroot<String^> (nj).
+// its implementation-details namespace (CrtImplementationDetails), the placement-new tags, and
+// gcroot<String^> (GcRoot).
 
 /// <summary>gcroot&lt;System::String^&gt;: its first word is a GCHandle.</summary>
-internal struct nj { }
+internal struct GcRoot { }
 
 namespace ad
 {
@@ -34,7 +35,7 @@ namespace l
     internal struct __clr_placement_new_t { }
 }
 
-namespace e
+namespace CrtImplementationDetails
 {
     internal enum Progress
     {

@@ -1,6 +1,6 @@
 // Stand-in: declarations of outside code for module1.cs - the Direct3D 11 / DXGI types and the WRL
-// ComPtr instances (bx ... ch) it uses. Structs are layout-free (module1.cs writes them by byte offset);
-// enums hold only the members it names, with the SDK's values.
+// ComPtr instances (RenderTargetViewPtr ... DevicePtr) it uses. Structs are layout-free (module1.cs writes
+// them by byte offset); enums hold only the members it names, with the SDK's values.
 
 internal struct IDXGIAdapter { }
 
@@ -37,34 +37,34 @@ internal struct CD3D11_SHADER_RESOURCE_VIEW_DESC { }
 internal struct CD3D11_RENDER_TARGET_VIEW_DESC { }
 
 /// <summary>ComPtr&lt;ID3D11RenderTargetView&gt;.</summary>
-internal struct bx { }
+internal struct RenderTargetViewPtr { }
 
 /// <summary>ComPtr&lt;ID3D11ShaderResourceView&gt;.</summary>
-internal struct bz { }
+internal struct ShaderResourceViewPtr { }
 
 /// <summary>ComPtr&lt;ID3D11RasterizerState&gt;.</summary>
-internal struct ca { }
+internal struct RasterizerStatePtr { }
 
 /// <summary>ComPtr&lt;ID3D11SamplerState&gt;.</summary>
-internal struct cb { }
+internal struct SamplerStatePtr { }
 
 /// <summary>ComPtr&lt;ID3D11PixelShader&gt;.</summary>
-internal struct cc { }
+internal struct PixelShaderPtr { }
 
 /// <summary>ComPtr&lt;ID3D11InputLayout&gt;.</summary>
-internal struct cd { }
+internal struct InputLayoutPtr { }
 
 /// <summary>ComPtr&lt;ID3D11VertexShader&gt;.</summary>
-internal struct ce { }
+internal struct VertexShaderPtr { }
 
 /// <summary>ComPtr&lt;ID3D11Buffer&gt;.</summary>
-internal struct cf { }
+internal struct BufferPtr { }
 
 /// <summary>ComPtr&lt;ID3D11DeviceContext&gt;.</summary>
-internal struct cg { }
+internal struct DeviceContextPtr { }
 
 /// <summary>ComPtr&lt;ID3D11Device&gt;.</summary>
-internal struct ch { }
+internal struct DevicePtr { }
 
 internal enum D3D_DRIVER_TYPE
 {

@@ -407,10 +407,10 @@ namespace WelriZa.Client
                 _rollAngle = -1.0f;
 
                 byte[] msg = Encoding.BigEndianUnicode.GetBytes(receivedData);
-                int n = receivedData.Length;
+                int hexLength = receivedData.Length;
                 byte[] val;
-                val = new byte[n / 2];
-                for (int i = 0; i < n; i += 2)
+                val = new byte[hexLength / 2];
+                for (int i = 0; i < hexLength; i += 2)
                 {
                     val[i / 2] = Convert.ToByte(receivedData.Substring(i, 2), 16);
                 }
@@ -526,14 +526,14 @@ namespace WelriZa.Client
                 _lastTheta = 0.0f;
 
                 byte[] msg = Encoding.BigEndianUnicode.GetBytes(receivedData);
-                int n = receivedData.Length;
+                int hexLength = receivedData.Length;
                 byte[] val;
-                val = new byte[n / 2];
-                for (int i = 0; i < n; i += 2)
+                val = new byte[hexLength / 2];
+                for (int i = 0; i < hexLength; i += 2)
                 {
                     val[i / 2] = Convert.ToByte(receivedData.Substring(i, 2), 16);
                 }
-                double result1;
+                double parsedValue;
                 if (receivedData.Count() > 16)
                 {
                     while (pos + 4 < val.Count())
@@ -568,11 +568,11 @@ namespace WelriZa.Client
                                         {
                                             if (lensDistortionXY_dim[X] != null)
                                             {
-                                                byte[] result_ = FromHex(lensDistortionXY_dim[X]);
+                                                byte[] asciiBytes = FromHex(lensDistortionXY_dim[X]);
                                                 // Values that fail to parse are skipped; the lists
                                                 // grow with each reply and are never cleared.
-                                                if (Double.TryParse(Encoding.ASCII.GetString(result_), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result1) == true)
-                                                    _lensX_Y.Add(result1);
+                                                if (Double.TryParse(Encoding.ASCII.GetString(asciiBytes), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out parsedValue) == true)
+                                                    _lensX_Y.Add(parsedValue);
                                             }
                                         }
                                         _lensInfoAvailable = true;
@@ -589,9 +589,9 @@ namespace WelriZa.Client
                                         {
                                             if (radius_angle[X] != null)
                                             {
-                                                byte[] result_ = FromHex(radius_angle[X]);
-                                                if (Double.TryParse(Encoding.ASCII.GetString(result_), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result1) == true)
-                                                    _radius_angle.Add(result1);
+                                                byte[] asciiBytes = FromHex(radius_angle[X]);
+                                                if (Double.TryParse(Encoding.ASCII.GetString(asciiBytes), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out parsedValue) == true)
+                                                    _radius_angle.Add(parsedValue);
                                             }
                                         }
 

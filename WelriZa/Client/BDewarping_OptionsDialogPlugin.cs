@@ -194,9 +194,9 @@ namespace WelriZa.Client
         public void Export(string xmlPath)
         {
             DumpProperties();
-            using (var cs = File.CreateText(xmlPath + @"\IxdalinDeawarpingOptions.xml"))
+            using (var writer = File.CreateText(xmlPath + @"\IxdalinDeawarpingOptions.xml"))
             {
-                cs.WriteLine(SerializeToXmlNode().OuterXml);
+                writer.WriteLine(SerializeToXmlNode().OuterXml);
 
             }
         }

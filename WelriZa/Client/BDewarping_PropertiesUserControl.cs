@@ -172,7 +172,7 @@ namespace WelriZa.Client
 		{
 			Form fp = new Form();
 			BDewarping_PresetName sp = new BDewarping_PresetName(caption, presetName, cancelBtn, acceptBtn, saving);
-			sp.DialogClosed += new DialogClosedHandler(fp_DialogClosed);
+			sp.DialogClosed += new DialogClosedHandler(OnPresetDialogClosed);
 			fp.Controls.Add(sp);
 
 			// Set color to the one in Management Client
@@ -189,12 +189,12 @@ namespace WelriZa.Client
 
 			ClientControl.Instance.RegisterUIControlForAutoTheming(sp);
 			fp.ShowDialog(this);
-			sp.DialogClosed -= new DialogClosedHandler(fp_DialogClosed);
+			sp.DialogClosed -= new DialogClosedHandler(OnPresetDialogClosed);
 			sp = null;
 			fp.Dispose();
 		}
 
-		void fp_DialogClosed(object sender, EventArgs e)
+		void OnPresetDialogClosed(object sender, EventArgs e)
 		{
 			DialogClosedArgs dca = e as DialogClosedArgs;
 			(sender as Form).Close();

@@ -29,9 +29,9 @@ namespace WelriZa.Client
             for (uint i = 1; i <= _viewItemManager.NofPresets; i++)
             {
                 // Presets are 1-based here; index 0 holds the reference to the current view (see
-                // Fp_DialogClosed), so list row n maps to preset n+1.
-                Preset p = _viewItemManager.GetPreset((int)i);
-                if (p.Name == BDewarping_ViewItemManager.emptyPresetString)
+                // OnPresetDialogClosed), so list row n maps to preset n+1.
+                Preset preset = _viewItemManager.GetPreset((int)i);
+                if (preset.Name == BDewarping_ViewItemManager.emptyPresetString)
                 {
                     // An unsaved preset shows as "n:", the same text the clear path writes, so
                     // rows stay numbered.
@@ -39,9 +39,9 @@ namespace WelriZa.Client
                 }
                 else
                 {
-                    _listBoxPresets.Items.Add(p.Name);
+                    _listBoxPresets.Items.Add(preset.Name);
                 }
-                p = null;
+                preset = null;
             }
             if (_listBoxPresets.SelectedIndex < 0)
             { // can save without selection -> will save in first row
@@ -102,16 +102,16 @@ namespace WelriZa.Client
             // fill _listBoxPresets
             for (uint i = 1; i <= _viewItemManager.NofPresets; i++)
             {
-                Preset p = _viewItemManager.GetPreset((int)i);
-                if (p.Name == BDewarping_ViewItemManager.emptyPresetString)
+                Preset preset = _viewItemManager.GetPreset((int)i);
+                if (preset.Name == BDewarping_ViewItemManager.emptyPresetString)
                 {
                     _listBoxPresets.Items.Add(string.Format($"{i}:"));
                 }
                 else
                 {
-                    _listBoxPresets.Items.Add(p.Name);
+                    _listBoxPresets.Items.Add(preset.Name);
                 }
-                p = null;
+                preset = null;
             }
             if (_listBoxPresets.SelectedIndex < 0)
             { // can save without selection -> will save in first row
@@ -221,22 +221,22 @@ namespace WelriZa.Client
 
         private void OnSourceSelected(object sender, EventArgs e)
         {
-            ItemPickerForm f = new ItemPickerForm();
-            f.KindFilter = Kind.Camera;
-            f.AutoAccept = true;
-            f.Init(Configuration.Instance.GetItems());
+            ItemPickerForm itemPickerForm = new ItemPickerForm();
+            itemPickerForm.KindFilter = Kind.Camera;
+            itemPickerForm.AutoAccept = true;
+            itemPickerForm.Init(Configuration.Instance.GetItems());
 
-            if (f.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            if (itemPickerForm.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 // The picker only returns OK with a selection, so SelectedItem is read without a
                 // null check.
-                _viewItemManager.SelectedCamera = f.SelectedItem;
+                _viewItemManager.SelectedCamera = itemPickerForm.SelectedItem;
 
                 _buttonSelect.Content = _viewItemManager.SelectedCamera.Name;
                 // A camera is now chosen, so the preset controls are shown, as Init does.
                 PresetControlsVisibility(Visibility.Visible);
             }
-            f.Dispose();
+            itemPickerForm.Dispose();
 
             // The warning runs whether or not the picker was accepted, and fires only above 9
             // instances, so 10 is the first count that warns.
@@ -277,14 +277,14 @@ namespace WelriZa.Client
         {
             _preset.Setup(caption, presetName, cancelBtn, acceptBtn, saving);
             // The handler is added on every open and never removed, so after n opens one close
-            // runs Fp_DialogClosed n times.
-            _preset.ClosedEvent += Fp_DialogClosed;        // Returns here to Fp_DialogClosed() on close
+            // runs OnPresetDialogClosed n times.
+            _preset.ClosedEvent += OnPresetDialogClosed;        // Returns here to OnPresetDialogClosed() on close
             // Collapsed rather than Hidden, so the dialog can take their space while it is shown.
             PresetControlsVisibility(Visibility.Collapsed);
             _preset.Visibility = Visibility.Visible;       // show the presets dialog
         }
 
-        private void Fp_DialogClosed(bool accepted, string presetName)
+        private void OnPresetDialogClosed(bool accepted, string presetName)
         {
             try
             {
@@ -331,8 +331,8 @@ namespace WelriZa.Client
             // before one is chosen.
             if (_listBoxPresets.SelectedIndex > -1 && _viewItemManager.SelectedCamera != null)
             {
-                Preset p = _viewItemManager.GetPreset(_listBoxPresets.SelectedIndex + 1);
-                if (p.Name == BDewarping_ViewItemManager.emptyPresetString)
+                Preset preset = _viewItemManager.GetPreset(_listBoxPresets.SelectedIndex + 1);
+                if (preset.Name == BDewarping_ViewItemManager.emptyPresetString)
                 {
                     // Only saved presets can be cleared; Save is always allowed on a selected row
                     // and overwrites it.

@@ -66,7 +66,7 @@ namespace WelriZa.Client
     {
         private Item _viewItemInstance;
         private Item _window;
-        private object _objRef1 = null;
+        private object _themeChangedReceiver = null;
         private object _ResponseMessageParser;
 
         private BDewarping_ViewItemManager _viewItemManager;
@@ -94,7 +94,7 @@ namespace WelriZa.Client
 
             // Keeps the icon in step with later theme switches. The token must be passed to
             // UnRegisterReceiver in Close, or the handler keeps firing after the toolbar closes.
-            _objRef1 = EnvironmentManager.Instance.RegisterReceiver(ThemeChangedIndicationHandler,
+            _themeChangedReceiver = EnvironmentManager.Instance.RegisterReceiver(ThemeChangedIndicationHandler,
                 new MessageIdFilter(MessageId.SmartClient.ThemeChangedIndication));
         }
 
@@ -104,15 +104,15 @@ namespace WelriZa.Client
         /// </summary>
         public override void Activate()
         {
-            Point p = Cursor.Position;
-            Message message = new Message("WelriZa.Client.BDewarping_Toolbar.ptz_preset_context", p);
+            Point cursorPosition = Cursor.Position;
+            Message message = new Message(CommunicationMessage.ptz_presets_context, cursorPosition);
             EnvironmentManager.Instance.SendMessage(message);
         }
 
         public override void Close()
         {
-            EnvironmentManager.Instance.UnRegisterReceiver(_objRef1);
-            _objRef1 = null;
+            EnvironmentManager.Instance.UnRegisterReceiver(_themeChangedReceiver);
+            _themeChangedReceiver = null;
         }
 
         /// <summary>

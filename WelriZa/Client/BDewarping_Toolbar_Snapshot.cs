@@ -71,7 +71,7 @@ namespace WelriZa.Client
     {
         private Item _viewItemInstance;
         private Item _window;
-        private object _objRef1 = null;
+        private object _themeChangedReceiver = null;
 
 
         public override void Init(Item viewItemInstance, Item window)
@@ -95,7 +95,7 @@ namespace WelriZa.Client
 
             // The registration token must go to UnRegisterReceiver in Close, otherwise icon
             // updates keep reaching a closed instance.
-            _objRef1 = EnvironmentManager.Instance.RegisterReceiver(ThemeChangedIndicationHandler,
+            _themeChangedReceiver = EnvironmentManager.Instance.RegisterReceiver(ThemeChangedIndicationHandler,
                 new MessageIdFilter(MessageId.SmartClient.ThemeChangedIndication));
         }
 
@@ -105,15 +105,15 @@ namespace WelriZa.Client
         /// </summary>
         public override void Activate()
         {
-            Point p = Cursor.Position;
-            Message message = new Message("WelriZa.Client.BDewarping_Toolbar.snapshot", p);
+            Point cursorPosition = Cursor.Position;
+            Message message = new Message(CommunicationMessage.dewarping_snapshot, cursorPosition);
             EnvironmentManager.Instance.SendMessage(message);
         }
 
         public override void Close()
         {
-            EnvironmentManager.Instance.UnRegisterReceiver(_objRef1);
-            _objRef1 = null;
+            EnvironmentManager.Instance.UnRegisterReceiver(_themeChangedReceiver);
+            _themeChangedReceiver = null;
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace WelriZa.Client
         private bool _redisplay;
         private bool _stopPlayback;
         private bool _stopLive;
-        private object _objRef1, _objRef2, _objRef3, _objRef4, _objRef5, _objRef6;
+        private object _playbackTimeReceiver, _playbackCommandReceiver, _modeChangedReceiver, _themeChangedReceiver, _ptzContextReceiver, _snapshotReceiver;
         private readonly Mutex _transformMutex = new Mutex();
         private DSDK_AIO _transform = null;
         private bool _errorRecoveryNeeded = false;
@@ -72,7 +72,7 @@ namespace WelriZa.Client
 
         private int _sleepTime = 10;
         private MyPlayCommand _nextCommand = MyPlayCommand.None;
-        private object _ResponseMessageParser;
+        private object _driverResponseReceiver;
         private bool _stop = false;
         private global::System.Threading.Thread _fetchThread = null;
         private DateTime _nextToFetchTime = DateTime.MinValue;
@@ -131,10 +131,10 @@ namespace WelriZa.Client
             _doProcessingCount = 0;
             _transform = null;    
 
-            _ResponseMessageParser = EnvironmentManager.Instance.RegisterReceiver(_ResponseHandler, new MessageIdFilter("Control.DriverResponse"));
+            _driverResponseReceiver = EnvironmentManager.Instance.RegisterReceiver(DriverResponseHandler, new MessageIdFilter("Control.DriverResponse"));
         }
 
-        private object _ResponseHandler(Message message, FQID destination, FQID sender)
+        private object DriverResponseHandler(Message message, FQID destination, FQID sender)
         {
             if (_viewItemManager == null)
             {
@@ -183,8 +183,8 @@ namespace WelriZa.Client
             if (currentCamera != null)
             {
                 // Every query is posted to the camera itself with the camera FQID as SyncObject,
-                // so _ResponseHandler can match the answer to this item.
-                string command = _RcpCommand.GetRcpCommand("GET_CAMERA_TYPE", (ushort)0).getCmd("");
+                // so DriverResponseHandler can match the answer to this item.
+                string command = _RcpCommand.GetRcpCommand("GET_CAMERA_TYPE", 0).getCmd("");
                 
                 EnvironmentManager.Instance.PostMessage(new VideoOS.Platform.Messaging.Message
                     ("Control.DriverCommand",
@@ -201,7 +201,7 @@ namespace WelriZa.Client
         {
             if (currentCamera != null)
             {
-                string command = _RcpCommand.GetRcpCommand("GET_CAMERA_ORIENT", (ushort)0).getCmd("");
+                string command = _RcpCommand.GetRcpCommand("GET_CAMERA_ORIENT", 0).getCmd("");
                 EnvironmentManager.Instance.PostMessage(new VideoOS.Platform.Messaging.Message
                     ("Control.DriverCommand",
                     new DriverCommandData()
@@ -217,7 +217,7 @@ namespace WelriZa.Client
         {
             if (currentCamera != null)
             {
-                string command = _RcpCommand.GetRcpCommand("GET_CAMERA_LENS", (ushort)0).getCmd("");
+                string command = _RcpCommand.GetRcpCommand("GET_CAMERA_LENS", 0).getCmd("");
 
                 EnvironmentManager.Instance.PostMessage(new VideoOS.Platform.Messaging.Message
                     ("Control.DriverCommand",
@@ -258,12 +258,12 @@ namespace WelriZa.Client
             _pictureBoxStage.MouseMove += _dewarperStage_MouseMove;
             _pictureBoxStage.MouseWheel += _dewarperStage_MouseWheel;
 
-            _objRef1 = VideoOS.Platform.EnvironmentManager.Instance.RegisterReceiver(PlaybackTimeChangedHandler, new PlaybackControllerFilter("SmartClient.PlaybackCurrentTimeIndication", WindowInformation));
-            _objRef2 = VideoOS.Platform.EnvironmentManager.Instance.RegisterReceiver(PlaybackCommandHandler, new PlaybackControllerFilter("SmartClient.PlaybackIndication", WindowInformation));
-            _objRef3 = VideoOS.Platform.EnvironmentManager.Instance.RegisterReceiver(ApplicationModeChangedMessage, new WindowFilter(MessageId.System.ModeChangedIndication, WindowInformation));
-            _objRef4 = VideoOS.Platform.EnvironmentManager.Instance.RegisterReceiver(ThemeChangedIndicationHandler, new MessageIdFilter(MessageId.SmartClient.ThemeChangedIndication));
-            _objRef5 = VideoOS.Platform.EnvironmentManager.Instance.RegisterReceiver(PTZContextRequest, new MessageIdFilter("WelriZa.Client.BDewarping_Toolbar.ptz_preset_context"));
-            _objRef6 = VideoOS.Platform.EnvironmentManager.Instance.RegisterReceiver(SnapshotRequest, new MessageIdFilter("WelriZa.Client.BDewarping_Toolbar.snapshot"));
+            _playbackTimeReceiver = VideoOS.Platform.EnvironmentManager.Instance.RegisterReceiver(PlaybackTimeChangedHandler, new PlaybackControllerFilter("SmartClient.PlaybackCurrentTimeIndication", WindowInformation));
+            _playbackCommandReceiver = VideoOS.Platform.EnvironmentManager.Instance.RegisterReceiver(PlaybackCommandHandler, new PlaybackControllerFilter("SmartClient.PlaybackIndication", WindowInformation));
+            _modeChangedReceiver = VideoOS.Platform.EnvironmentManager.Instance.RegisterReceiver(ApplicationModeChangedMessage, new WindowFilter(MessageId.System.ModeChangedIndication, WindowInformation));
+            _themeChangedReceiver = VideoOS.Platform.EnvironmentManager.Instance.RegisterReceiver(ThemeChangedIndicationHandler, new MessageIdFilter(MessageId.SmartClient.ThemeChangedIndication));
+            _ptzContextReceiver = VideoOS.Platform.EnvironmentManager.Instance.RegisterReceiver(PTZContextRequest, new MessageIdFilter(CommunicationMessage.ptz_presets_context));
+            _snapshotReceiver = VideoOS.Platform.EnvironmentManager.Instance.RegisterReceiver(SnapshotRequest, new MessageIdFilter(CommunicationMessage.dewarping_snapshot));
         }
 
         private void RemoveApplicationEventListeners()
@@ -280,18 +280,18 @@ namespace WelriZa.Client
             _pictureBoxStage.MouseMove -= _dewarperStage_MouseMove;
             _pictureBoxStage.MouseWheel -= _dewarperStage_MouseWheel;
 
-            EnvironmentManager.Instance.UnRegisterReceiver(_objRef1);
-            _objRef1 = null;
-            EnvironmentManager.Instance.UnRegisterReceiver(_objRef2);
-            _objRef2 = null;
-            EnvironmentManager.Instance.UnRegisterReceiver(_objRef3);
-            _objRef3 = null;
-            EnvironmentManager.Instance.UnRegisterReceiver(_objRef4);
-            _objRef4 = null;
-            EnvironmentManager.Instance.UnRegisterReceiver(_objRef5);
-            _objRef5 = null;
-            EnvironmentManager.Instance.UnRegisterReceiver(_objRef6);
-            _objRef6 = null;
+            EnvironmentManager.Instance.UnRegisterReceiver(_playbackTimeReceiver);
+            _playbackTimeReceiver = null;
+            EnvironmentManager.Instance.UnRegisterReceiver(_playbackCommandReceiver);
+            _playbackCommandReceiver = null;
+            EnvironmentManager.Instance.UnRegisterReceiver(_modeChangedReceiver);
+            _modeChangedReceiver = null;
+            EnvironmentManager.Instance.UnRegisterReceiver(_themeChangedReceiver);
+            _themeChangedReceiver = null;
+            EnvironmentManager.Instance.UnRegisterReceiver(_ptzContextReceiver);
+            _ptzContextReceiver = null;
+            EnvironmentManager.Instance.UnRegisterReceiver(_snapshotReceiver);
+            _snapshotReceiver = null;
         }
 
         #region Standard overrides
@@ -418,12 +418,12 @@ namespace WelriZa.Client
 
             // Preset 0 holds the stored dewarper view as base64. If it is empty, the config
             // currently held in m_dewarperConfig is not sent at this point.
-            Preset mfp = _viewItemManager.GetPreset(0);
+            Preset preset = _viewItemManager.GetPreset(0);
 
             // receiving dewarper config from xprotect, gpudewarper::Init() and getptz config first
-            if (!string.IsNullOrEmpty(mfp.Config))
+            if (!string.IsNullOrEmpty(preset.Config))
             {
-                m_dewarperConfig = Convert.FromBase64String(mfp.Config);
+                m_dewarperConfig = Convert.FromBase64String(preset.Config);
                 _transform.SetPTZConfig(m_dewarperConfig);
             }
         }
@@ -438,17 +438,17 @@ namespace WelriZa.Client
                 {
                     if (_transform != null)
                     {
-                        Preset mfp = _viewItemManager.GetPreset(0);
+                        Preset preset = _viewItemManager.GetPreset(0);
                         if (_transform.IsInit())
                         {
                             // The current view is read back and stored as base64 in preset 0
                             // before Destroy. A later doTransformInit then restores the same view.
                             _transform.GetPTZConfig(m_dewarperConfig);
 
-                            mfp.Config = Convert.ToBase64String(m_dewarperConfig);
+                            preset.Config = Convert.ToBase64String(m_dewarperConfig);
 
-                            _viewItemManager.SetPreset(mfp, 0);
-                            mfp = null;
+                            _viewItemManager.SetPreset(preset, 0);
+                            preset = null;
                         }
                         // An SEI array of length 1 means that no camera SEI data is loaded.
                         Array.Resize(ref _seiArray, 1);
@@ -482,7 +482,7 @@ namespace WelriZa.Client
         {
             // The current view is saved to preset 0 before the sessions stop, while the transform
             // can still report it.
-            Preset mfp = _viewItemManager.GetPreset(0);
+            Preset preset = _viewItemManager.GetPreset(0);
             // save ptz config?
             if (_transform != null)
             { 
@@ -492,9 +492,9 @@ namespace WelriZa.Client
                 }
             }
 
-            mfp.Config = Convert.ToBase64String(m_dewarperConfig);
+            preset.Config = Convert.ToBase64String(m_dewarperConfig);
 
-            _viewItemManager.SetPreset(mfp, 0);
+            _viewItemManager.SetPreset(preset, 0);
 
             // The three flags are set before the sessions are closed. The fetch thread and the
             // live callback then stop using the sources being closed.
@@ -516,8 +516,8 @@ namespace WelriZa.Client
                 }
                 _transform = null;
             }
-            EnvironmentManager.Instance.UnRegisterReceiver(_ResponseMessageParser);
-            _ResponseMessageParser = null;
+            EnvironmentManager.Instance.UnRegisterReceiver(_driverResponseReceiver);
+            _driverResponseReceiver = null;
 
             // Once these are null, RetrieveSeiConfigFromOptions returns early and no new transform
             // receives a config.
@@ -541,8 +541,7 @@ namespace WelriZa.Client
         private object PlaybackTimeChangedHandler(Message message, FQID dest, FQID sender)
         {
             // The time is only recorded. The fetch thread picks it up on its next loop.
-            DateTime dateTime = (DateTime)message.Data;
-            _nextToFetchTime = dateTime;
+            _nextToFetchTime = (DateTime)message.Data;
             return null;
         }
 
@@ -611,8 +610,7 @@ namespace WelriZa.Client
 
         private object PTZContextRequest(Message message, FQID destination, FQID source)
         {
-            Point clickPoint = new Point();
-            clickPoint = (Point)message.Data;
+            Point clickPoint = (Point)message.Data;
             Point point = PointToScreen(Location);
             // The message reaches every instance. Only the item whose screen area strictly
             // contains the click point opens its menu; points on the border are ignored.
@@ -729,12 +727,12 @@ namespace WelriZa.Client
             // This polls for the fetch thread to drop the source. After 12 waits of 100 ms, about
             // 1.2 s, it returns even if the source is still set.
             _stopPlayback = true; // Let task fetching take down the BitmapVideoSource
-            int t = 0;
+            int waitCount = 0;
 
             while (_bitmapVideoSource != null)
             {
                 System.Threading.Thread.Sleep(100);
-                if (t++ > 10)
+                if (waitCount++ > 10)
                     break; // Dont take too long, drop bitmapVideoSource if the above thread is not stopping it.
             }
         }
@@ -1204,18 +1202,18 @@ namespace WelriZa.Client
                     // stage of 803 x 601 gives an 800 x 600 bitmap.
                     Bitmap bm = new System.Drawing.Bitmap((_pictureBoxStage.Width / 4) * 4, (_pictureBoxStage.Height / 4) * 4, Drawing.Imaging.PixelFormat.Format32bppArgb);
 
-                    Drawing.Imaging.BitmapData bitmapData1 = bm.LockBits(new Drawing.Rectangle(0, 0, (_pictureBoxStage.Width / 4) * 4, (_pictureBoxStage.Height / 4) * 4), Drawing.Imaging.ImageLockMode.ReadWrite, Drawing.Imaging.PixelFormat.Format32bppArgb);
+                    Drawing.Imaging.BitmapData lockedBits = bm.LockBits(new Drawing.Rectangle(0, 0, (_pictureBoxStage.Width / 4) * 4, (_pictureBoxStage.Height / 4) * 4), Drawing.Imaging.ImageLockMode.ReadWrite, Drawing.Imaging.PixelFormat.Format32bppArgb);
 
-                    if (_transform.Dewarp(bitmapData1.Scan0, (UInt32)bitmapData1.Width, (UInt32)bitmapData1.Height, (UInt32)bitmapData1.Stride))
+                    if (_transform.Dewarp(lockedBits.Scan0, (UInt32)lockedBits.Width, (UInt32)lockedBits.Height, (UInt32)lockedBits.Stride))
                     {
-                        bm.UnlockBits(bitmapData1);
+                        bm.UnlockBits(lockedBits);
                         _pictureBoxStage.Visible = true;
                         _pictureBoxArrowDown.Visible = false;
                         _pictureBoxStage.Image = new Bitmap(bm);
                     }
                     else
                     {
-                        bm.UnlockBits(bitmapData1);
+                        bm.UnlockBits(lockedBits);
                     }
                     bm.Dispose();
 
@@ -1416,8 +1414,7 @@ namespace WelriZa.Client
         private object SnapshotRequest(Message message, FQID destination, FQID sender)
         {
             // to verify is not grabbed from other plugin
-            Point clickPoint = new Point();
-            clickPoint = (Point)message.Data;
+            Point clickPoint = (Point)message.Data;
             // As in PTZContextRequest, the toolbar message reaches all items, and only the one
             // under the click point takes the snapshot.
             Point point = PointToScreen(Location);
@@ -1435,8 +1432,8 @@ namespace WelriZa.Client
 
                         if (!Directory.Exists(BDewarping_OptionsDialogPlugin.SnapshotPath))
                         {
-                            string message2 = "Snapshot path not available (" + BDewarping_OptionsDialogPlugin.SnapshotPath + "). Please make sure that the path exists.";
-                            EnvironmentManager.Instance.ExceptionDialog("Snapshot request.", new Exception(message2));
+                            string errorMessage = "Snapshot path not available (" + BDewarping_OptionsDialogPlugin.SnapshotPath + "). Please make sure that the path exists.";
+                            EnvironmentManager.Instance.ExceptionDialog("Snapshot request.", new Exception(errorMessage));
                         }
                         else
                         {
@@ -1711,13 +1708,13 @@ namespace WelriZa.Client
             // never listed.
             for (ushort i = 1; i <= _viewItemManager.NofPresets; i++)
             {
-                Preset mfp = _viewItemManager.GetPreset(i);
+                Preset preset = _viewItemManager.GetPreset(i);
                 // Presets with this name are not added to the menu.
-                if (mfp.Name != "1105DD03-B556-4312-A971-AE6C34EB159F") // bypass ptz config holder
+                if (preset.Name != BDewarping_ViewItemManager.emptyPresetString) // bypass ptz config holder
                 {
-                    _presetsMenuStrip.Items.Add(mfp.Name);
+                    _presetsMenuStrip.Items.Add(preset.Name);
                 }
-                mfp = null;
+                preset = null;
             }
 
             if (_presetsMenuStrip.Items.Count == 0)
@@ -1738,16 +1735,16 @@ namespace WelriZa.Client
             string presetText = e.ClickedItem.Text;
             for (ushort i = 1; i <= _viewItemManager.NofPresets; i++)
             {
-                Preset mfp = _viewItemManager.GetPreset(i);
+                Preset preset = _viewItemManager.GetPreset(i);
                 // Every preset with the clicked name is applied in turn, so with duplicate names
                 // the last one wins. Presets without a config are skipped.
-                if (mfp.Name == presetText && mfp.Config != null)
+                if (preset.Name == presetText && preset.Config != null)
                 {
-                    m_dewarperConfig = Convert.FromBase64String(mfp.Config);
+                    m_dewarperConfig = Convert.FromBase64String(preset.Config);
                     _transform.SetPTZConfig(m_dewarperConfig);
                     _redisplay = true;
                 }
-                mfp = null;
+                preset = null;
             }
         }
 
@@ -1804,9 +1801,9 @@ namespace WelriZa.Client
             else
             {
                 // use the mono bitmap picturebox.
-                Bitmap b = new Bitmap(_pictureBoxStage.Width, _pictureBoxStage.Height);
-                _pictureBoxStage.DrawToBitmap(b, new Drawing.Rectangle(0, 0, _pictureBoxStage.Width, _pictureBoxStage.Height));
-                return b;
+                Bitmap stageImage = new Bitmap(_pictureBoxStage.Width, _pictureBoxStage.Height);
+                _pictureBoxStage.DrawToBitmap(stageImage, new Drawing.Rectangle(0, 0, _pictureBoxStage.Width, _pictureBoxStage.Height));
+                return stageImage;
             }
         }
         #endregion Print
@@ -1867,11 +1864,11 @@ namespace WelriZa.Client
                 {
                     if (_transform.IsInit())
                     {
-                        Preset mfp = _viewItemManager.GetPreset(0);
+                        Preset preset = _viewItemManager.GetPreset(0);
 
-                        if (mfp.Config != null)
+                        if (preset.Config != null)
                         {
-                            m_dewarperConfig = Convert.FromBase64String(mfp.Config);
+                            m_dewarperConfig = Convert.FromBase64String(preset.Config);
 
                             _transform.SetPTZConfig(m_dewarperConfig);
                         }

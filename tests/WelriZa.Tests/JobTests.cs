@@ -23,7 +23,7 @@ namespace WelriZa.Tests
     public class JobTests : ClientTests
     {
         [Fact]
-        public void Job01_LoadRegistersTheItemButtonsAndOptionsAndCloseClearsThem()
+        public void LoadRegistersTheItemButtonsAndOptionsAndCloseClearsThem()
         {
             ClientHost client = Client(Fisheye());
             PluginDefinition definition = client.Definition;
@@ -43,7 +43,7 @@ namespace WelriZa.Tests
         }
 
         [Fact]
-        public void Job02_LiveCpuShowsTheDewarpedCameraOrSaysNoCamera()
+        public void LiveCpuShowsTheDewarpedCameraOrSaysNoCamera()
         {
             ClientHost client = CpuClient(Fisheye());
             Assert.False(Transform(client) == null || Transform(client).UseGPU());
@@ -57,7 +57,7 @@ namespace WelriZa.Tests
         }
 
         [Fact]
-        public void Job03_LiveGpuDrawsIntoTheStageWindowWithTheViewsButton()
+        public void LiveGpuDrawsIntoTheStageWindowWithTheViewsButton()
         {
             ClientHost client = Client(Fisheye());
             Assert.True(Pump(() => Transform(client) != null && Transform(client).UseGPU()));
@@ -67,7 +67,7 @@ namespace WelriZa.Tests
         }
 
         [Fact]
-        public void Job04_TheViewsPanelSwitchesAmongTheSixLayouts()
+        public void TheViewsPanelSwitchesAmongTheSixLayouts()
         {
             ClientHost client = Client(Fisheye());
             Pump(() => Transform(client) != null);
@@ -92,7 +92,7 @@ namespace WelriZa.Tests
         }
 
         [Fact]
-        public void Job05_DragAndWheelTurnTheViewAndAClickSelectsTheItem()
+        public void DragAndWheelTurnTheViewAndAClickSelectsTheItem()
         {
             ClientHost client = Client(Fisheye());
             Pump(() => Transform(client) != null);
@@ -119,7 +119,7 @@ namespace WelriZa.Tests
         }
 
         [Fact]
-        public void Job06_PlaybackShowsTheRecordingAndStepsMoveTheClientsTime()
+        public void PlaybackShowsTheRecordingAndStepsMoveTheClientsTime()
         {
             ClientHost client = Client(Fisheye(5, 1024));
             List<PlaybackTimeInformationData> info = new List<PlaybackTimeInformationData>();
@@ -161,7 +161,7 @@ namespace WelriZa.Tests
         }
 
         [Fact]
-        public void Job07_TheViewIsKeptInPresetZeroAcrossARestart()
+        public void TheViewIsKeptInPresetZeroAcrossARestart()
         {
             string camera = Fisheye();
             ClientHost client = Client(camera);
@@ -180,7 +180,7 @@ namespace WelriZa.Tests
         }
 
         [Fact]
-        public void Job08_SetupPicksTheCameraAndSavesAndClearsAPreset()
+        public void SetupPicksTheCameraAndSavesAndClearsAPreset()
         {
             ClientHost client = Client(Fisheye());
             var manager = (BDewarping_ViewItemManager)client.Manager;
@@ -219,7 +219,7 @@ namespace WelriZa.Tests
         }
 
         [Fact]
-        public void Job08_TooManyInstancesGiveTheWarningMessage()
+        public void TooManyInstancesGiveTheWarningMessage()
         {
             ClientHost client = Client(Fisheye());
             List<BDewarping_ViewItemManager> managers = Enumerable.Range(0, 21).Select(i => new BDewarping_ViewItemManager()).ToList();
@@ -230,7 +230,7 @@ namespace WelriZa.Tests
         }
 
         [Fact]
-        public void Job09_PresetsButtonListsTheSavedPresetsAndAppliesTheChoice()
+        public void PresetsButtonListsTheSavedPresetsAndAppliesTheChoice()
         {
             ClientHost client = Client(Fisheye());
             Pump(() => Transform(client) != null);
@@ -256,7 +256,7 @@ namespace WelriZa.Tests
         }
 
         [Fact]
-        public void Job10_SnapshotSavesTheViewIntoThePathOrNamesTheMissingPath()
+        public void SnapshotSavesTheViewIntoThePathOrNamesTheMissingPath()
         {
             ClientHost client = Client(Fisheye());
             Assert.True(Shows(client, image => Same(At(image, 0.5, 0.1), Color.Red)));
@@ -281,7 +281,7 @@ namespace WelriZa.Tests
         }
 
         [Fact]
-        public void Job11_PrintHandsTheViewToTheClientWithItsTitle()
+        public void PrintHandsTheViewToTheClientWithItsTitle()
         {
             ClientHost client = Client(Fisheye());
             string title = null;
@@ -294,7 +294,7 @@ namespace WelriZa.Tests
         }
 
         [Fact]
-        public void Job12_OptionsAreShownSavedAndKeptWithDefaultsWhenNothingIsStored()
+        public void OptionsAreShownSavedAndKeptWithDefaultsWhenNothingIsStored()
         {
             ClientHost client = Client(Fisheye());
             var options = (BDewarping_OptionsUserControl)client.OpenOptions()[0];
@@ -315,7 +315,7 @@ namespace WelriZa.Tests
         }
 
         [Fact]
-        public void Job13_ExportWritesTheOptionsThatAnOfflineClientReads()
+        public void ExportWritesTheOptionsThatAnOfflineClientReads()
         {
             ClientHost client = Client(Fisheye());
             var options = (BDewarping_OptionsUserControl)client.OpenOptions()[0];
@@ -336,7 +336,7 @@ namespace WelriZa.Tests
         }
 
         [Fact]
-        public void Job14_TheToolbarIconsFollowTheTheme()
+        public void TheToolbarIconsFollowTheTheme()
         {
             ClientHost client = Client(Fisheye());
             client.SetTheme(ThemeType.Dark);
@@ -347,7 +347,7 @@ namespace WelriZa.Tests
         }
 
         [Fact]
-        public void Job15_StoredModelAndMountingDriveTheDewarper()
+        public void StoredModelAndMountingDriveTheDewarper()
         {
             string camera = Fisheye();
             ClientHost client = Client(camera);
